@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// None is zero, so an unset field reads as None.
+/// </summary>
+public enum BuildType
+{
+    None,
+    Steam,
+    MailRu,
+}

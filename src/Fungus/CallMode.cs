@@ -1,0 +1,12 @@
+namespace Fungus
+{
+/// <summary>
+/// Stop is zero, so an unset field reads as Stop.
+/// </summary>
+public enum CallMode
+{
+	Stop,
+	Continue,
+	WaitUntilFinished
+}
+}

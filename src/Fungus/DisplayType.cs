@@ -1,0 +1,14 @@
+namespace Fungus
+{
+/// <summary>
+/// None is zero, so an unset field reads as None.
+/// </summary>
+public enum DisplayType
+{
+	None,
+	Show,
+	Hide,
+	Replace,
+	MoveToFront
+}
+}

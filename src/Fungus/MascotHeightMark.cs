@@ -1,0 +1,12 @@
+namespace Fungus
+{
+/// <summary>
+/// Default is zero, so an unset field reads as Default.
+/// </summary>
+public enum MascotHeightMark
+{
+	Default,
+	Middle,
+	Bottom
+}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Fungus
+{
+	/// <summary>
+	/// None is zero, so an unset field reads as None.
+	/// </summary>
+	public enum PositionOffset
+	{
+		None,
+		OffsetLeft,
+		OffsetRight
+	}
+}

@@ -1,0 +1,13 @@
+namespace Fungus
+{
+/// <summary>
+/// Default is zero, so an unset field reads as Default.
+/// </summary>
+public enum TextColor
+{	
+    Default,
+    SetVisible,
+    SetAlpha,
+    SetColor,
+}
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+[ExecuteInEditMode]
+public class PropertyColorModifier : ColorModifier
+{
+    /// <summary>
+    /// Like the alpha version, but it runs in edit mode so inspector edits show at once.
+    /// </summary>
+    private Color _previewColorProperty;
+
+    public Color ColorProperty = Color.white;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        _previewColorProperty = ColorProperty;
+        Color = ColorProperty;
+    }
+
+    private void Update()
+    {
+        if (ColorProperty != _previewColorProperty)
+        {
+            Color = ColorProperty;
+            _previewColorProperty = ColorProperty;
+        }
+    }
+}

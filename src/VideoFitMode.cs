@@ -1,0 +1,9 @@
+/// <summary>
+/// FitByHeight is zero, so an unset field reads as FitByHeight.
+/// </summary>
+public enum VideoFitMode
+{
+    FitByHeight,
+    FitByWidth,
+    FitBoth
+}
