@@ -45,7 +45,7 @@ public class DLCManager : BaseManager<DLCManager>
     /// <param name="dlcId">The dlc's id</param>
     public static bool BuyDlc(int dlcId)
     {
-        return true;
+        return Instance._dlcStrategy.BuyDlc(dlcId);
     }
 
     /// <summary>

@@ -121,7 +121,7 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 					continue;
 				}
 
-				Vector3 _requiredPosition = _layer.StartPosition + _positionOffset * ((_layer.Mode == E_ParallaxMode.Custom) ? _layer.Sensitivity : ImplicitSettings.Instance.Parallax.Get (_layer.Mode));
+				Vector3 _requiredPosition = _layer.StartPosition + _positionOffset * ((_layer.Mode == ParallaxSensivityPreset.Custom) ? _layer.Sensitivity : ImplicitSettings.Instance.Parallax.Get (_layer.Mode));
 				_layer.transform.position = Vector3.Lerp (_layer.transform.position, _requiredPosition, Time.deltaTime / ImplicitSettings.Instance.Parallax.Smooth);
 			}
 			_parallaxChanged = true;

@@ -18,11 +18,11 @@ public interface IPrefsStorage
 
     int GetInt(string key, int def);
 
-    string GetString(string key, string def);
+    string GetString(string key, string def = "");
 
     float GetFloat(string key, float def);
 
-    bool GetBool(string key, bool def);
+    bool GetBool(string key, bool def = false);
 
     DateTime GetTime(string key);
 

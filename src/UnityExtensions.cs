@@ -31,7 +31,7 @@ public static class UnityExtensions
                 yield return comp;
             }
 
-            foreach (var comp in root.GetAllChildObjectsOfType<T>())
+            foreach (var comp in root.transform.GetAllChildObjectsOfType<T>())
             {
                 yield return comp;
             }

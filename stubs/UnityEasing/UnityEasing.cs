@@ -1,0 +1,4 @@
+// Stand-in for the UnityEasing library: ValaharMask imports the namespace and uses nothing of it.
+namespace UnityEasing
+{
+}

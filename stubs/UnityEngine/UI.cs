@@ -1,0 +1,294 @@
+// Stand-in for the Unity engine's UI widgets (UnityEngine.UI), events (UnityEngine.Events) and event
+// system (UnityEngine.EventSystems). Widgets keep their values and raise their events when a test
+// or the host acts as the player would; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    [Serializable]
+    public class UnityEvent
+    {
+        readonly List<UnityAction> _listeners = new List<UnityAction>();
+        public void AddListener(UnityAction call) { _listeners.Add(call); }
+        public void RemoveListener(UnityAction call) { _listeners.Remove(call); }
+        public void RemoveAllListeners() { _listeners.Clear(); }
+        public void Invoke() { foreach (var l in _listeners.ToList()) l(); }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        readonly List<UnityAction<T0>> _listeners = new List<UnityAction<T0>>();
+        public void AddListener(UnityAction<T0> call) { _listeners.Add(call); }
+        public void RemoveListener(UnityAction<T0> call) { _listeners.Remove(call); }
+        public void RemoveAllListeners() { _listeners.Clear(); }
+        public void Invoke(T0 arg) { foreach (var l in _listeners.ToList()) l(arg); }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+        public virtual bool IsActive() { return isActiveAndEnabled; }
+    }
+
+    public class BaseEventData
+    {
+        public BaseEventData(EventSystem eventSystem) { }
+        public GameObject selectedObject { get; set; }
+        public bool used { get; private set; }
+        public void Use() { used = true; }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public enum InputButton { Left, Right, Middle }
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+        public InputButton button { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 delta { get; set; }
+        public Vector2 pressPosition { get; set; }
+        public GameObject pointerPress { get; set; }
+        public GameObject pointerEnter { get; set; }
+        public int clickCount { get; set; } = 1;
+        public bool dragging { get; set; }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject { get; set; }
+        public Vector2 screenPosition { get; set; }
+    }
+
+    public interface IEventSystemHandler { }
+    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+    public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+    public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+    public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+    public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+    public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+    /// <summary>RaycastAll gives the active UI objects whose world rect holds the pointer, topmost first.</summary>
+    public class EventSystem : UIBehaviour
+    {
+        public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
+
+        public void RaycastAll(PointerEventData eventData, List<RaycastResult> results)
+        {
+            results.Clear();
+            var corners = new Vector3[4];
+            foreach (var rt in Object.FindObjectsOfType<RectTransform>().Reverse())
+            {
+                var group = rt.GetComponentInParent<CanvasGroup>();
+                if (group != null && !group.blocksRaycasts)
+                    continue;
+                rt.GetWorldCorners(corners);
+                var p = eventData.position;
+                if (p.x >= corners[0].x && p.x <= corners[2].x && p.y >= corners[0].y && p.y <= corners[2].y)
+                    results.Add(new RaycastResult { gameObject = rt.gameObject, screenPosition = p });
+            }
+        }
+
+        public bool IsPointerOverGameObject() { return false; }
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : UIBehaviour
+    {
+        public virtual Color color { get; set; } = Color.white;
+        public virtual Material material { get; set; }
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform { get { return transform as RectTransform; } }
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
+        public void SetAllDirty() { }
+        public void SetVerticesDirty() { }
+    }
+
+    public class MaskableGraphic : Graphic { }
+
+    public class Text : MaskableGraphic
+    {
+        public virtual string text { get; set; } = "";
+        public Font font { get; set; }
+        public int fontSize { get; set; } = 14;
+        public float lineSpacing { get; set; } = 1f;
+        public FontStyle fontStyle { get; set; }
+        public TextAnchor alignment { get; set; }
+        public bool supportRichText { get; set; } = true;
+        public HorizontalWrapMode horizontalOverflow { get; set; }
+        public VerticalWrapMode verticalOverflow { get; set; }
+        public float preferredHeight { get { var g = new TextGenerator(); var s = GetGenerationSettings(new Vector2(rectTransform.rect.width, 0)); s.verticalOverflow = VerticalWrapMode.Overflow; g.Populate(text, s); return g.lineCount * fontSize * lineSpacing; } }
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents)
+        {
+            return new TextGenerationSettings
+            {
+                font = font, fontSize = fontSize, lineSpacing = lineSpacing, generationExtents = extents,
+                verticalOverflow = verticalOverflow, horizontalOverflow = horizontalOverflow, richText = supportRichText, scaleFactor = 1f, textAnchor = alignment
+            };
+        }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type { Simple, Sliced, Tiled, Filled }
+        public Sprite sprite { get; set; }
+        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
+        public Type type { get; set; }
+        public float fillAmount { get; set; } = 1f;
+        public bool preserveAspect { get; set; }
+        public void SetNativeSize() { }
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture { get; set; }
+    }
+
+    public class Selectable : UIBehaviour
+    {
+        public bool interactable { get; set; } = true;
+        public Graphic targetGraphic { get; set; }
+        public virtual void Select() { }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ButtonClickedEvent : UnityEvent { }
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && interactable)
+                onClick.Invoke();
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        [Serializable] public class SubmitEvent : UnityEvent<string> { }
+        public virtual string text { get; set; } = "";
+        public int characterLimit { get; set; }
+        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
+        public void ActivateInputField() { }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        public bool allowSwitchOff { get; set; }
+    }
+
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable] public class ToggleEvent : UnityEvent<bool> { }
+        bool _isOn;
+        public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
+        public ToggleGroup group { get; set; }
+        public bool isOn
+        {
+            get { return _isOn; }
+            set
+            {
+                if (_isOn == value)
+                    return;
+                _isOn = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && interactable)
+                isOn = !isOn;
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+        float _value;
+        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public float minValue { get; set; }
+        public float maxValue { get; set; } = 1f;
+        public float value
+        {
+            get { return _value; }
+            set
+            {
+                var v = Mathf.Clamp(value, minValue, maxValue);
+                if (v == _value)
+                    return;
+                _value = v;
+                onValueChanged.Invoke(v);
+            }
+        }
+    }
+
+    public class Scrollbar : Selectable
+    {
+        [Serializable] public class ScrollEvent : UnityEvent<float> { }
+        float _value;
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+        public float size { get; set; } = 0.2f;
+        public float value
+        {
+            get { return _value; }
+            set { var v = Mathf.Clamp01(value); if (v != _value) { _value = v; onValueChanged.Invoke(v); } }
+        }
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+        public RectTransform content { get; set; }
+        public RectTransform viewport { get; set; }
+        public Scrollbar verticalScrollbar { get; set; }
+        public float verticalNormalizedPosition { get; set; } = 1f;
+        public float horizontalNormalizedPosition { get; set; }
+    }
+
+    public class LayoutElement : UIBehaviour
+    {
+        public float preferredHeight { get; set; } = -1;
+        public float preferredWidth { get; set; } = -1;
+    }
+
+    public static class LayoutRebuilder
+    {
+        public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
+    }
+
+    public struct UIVertex
+    {
+        public Vector3 position;
+        public Color32 color;
+        public Vector2 uv0;
+        public static UIVertex simpleVert { get { return new UIVertex { color = Color.white }; } }
+    }
+
+    /// <summary>The vertices of a graphic's mesh, for effects to read and recolour.</summary>
+    public class VertexHelper
+    {
+        readonly List<UIVertex> _vertices = new List<UIVertex>();
+        public int currentVertCount { get { return _vertices.Count; } }
+        public void AddVert(UIVertex v) { _vertices.Add(v); }
+        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { _vertices.Add(new UIVertex { position = position, color = color, uv0 = uv0 }); }
+        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = _vertices[i]; }
+        public void SetUIVertex(UIVertex vertex, int i) { _vertices[i] = vertex; }
+        public void GetUIVertexStream(List<UIVertex> stream) { stream.Clear(); stream.AddRange(_vertices); }
+        public void Clear() { _vertices.Clear(); }
+    }
+
+    public abstract class BaseMeshEffect : UIBehaviour
+    {
+        public abstract void ModifyMesh(VertexHelper vh);
+    }
+}

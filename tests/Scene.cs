@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts on an empty scene with its own persistentDataPath, and builds the few objects
+/// its job needs, as a scene would hold them.
+/// </summary>
+public abstract class SceneTest : IDisposable
+{
+    protected readonly string DataPath;
+
+    protected SceneTest()
+    {
+        DataPath = Path.Combine(Path.GetTempPath(), "scene-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(DataPath);
+        Application.persistentDataPath = DataPath;
+        EngineLoop.Reset();
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        try { Directory.Delete(DataPath, true); } catch (IOException) { }
+    }
+
+    /// <summary>A new object holding a component of type T, under the given parent.</summary>
+    protected static T Make<T>(string name = null, Transform parent = null) where T : Component
+    {
+        var go = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+        if (parent != null)
+            go.transform.SetParent(parent, false);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+}
