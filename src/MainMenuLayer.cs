@@ -155,7 +155,7 @@ public class MainMenuLayer : LayerBase
 
 	public void OnTest()
     {
-        QuestRacoon.VariablesManager.Clear();
+        GalveLia.VariablesManager.Clear();
         LayersManager.GetLayer<LoadingLayer>().Instantiate("Test01");
 	}
 
@@ -189,7 +189,7 @@ public class MainMenuLayer : LayerBase
             message.Initialize(OwlLocalization.GetLocalizedText("popup.no_dlc1.header"), OwlLocalization.GetLocalizedText("popup.no_dlc1.text"), null, false, new[] { new Fungus.ShowMessage.ButtonSetting() { TextId = "popup.save_load.yes", Event = unityEvent }, new Fungus.ShowMessage.ButtonSetting() { TextId = "popup.save_load.no", Event = new UnityEvent() } }, null, true);
             return;
         }
-        QuestRacoon.VariablesManager.Clear();
+        GalveLia.VariablesManager.Clear();
         LayersManager.GetLayer<LoadingLayer>().Instantiate("Day01");
     }
 

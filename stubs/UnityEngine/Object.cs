@@ -36,6 +36,7 @@ namespace UnityEngine
             if (Alive(obj))
                 EngineLoop.QueueDestroy(obj, t);
         }
+        public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
         public static void DestroyImmediate(Object obj) { EngineLoop.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
