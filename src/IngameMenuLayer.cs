@@ -388,7 +388,7 @@ public class IngameMenuLayer : LayerBase
         {
             // The == comparison uses the overridden operator for Unity objects, so destroyed
             // components also count as null here.
-            if (_allowList[i] == null)
+            if ((_allowList[i] as UnityEngine.Object) == null)
             {
                 changes.Add(i - changes.Count);
             }

@@ -121,7 +121,7 @@ public class MainMenuLayer : LayerBase
         var savesPanel = InstantiatePanel(SavesPrefab, SavesPanel.transform);
         savesPanel.GetComponent<SavesPanel>().SetSimpleBgr(true);
 
-        _achievementsPanel = AchievementsPanel.GetComponentInChildren<AchievementsPanel>();
+        _achievementsPanel = AchievementsPanel.GetComponentInChildren<AchievementsPanel>(true);
 
         var lastSlotName = SaveLoadManager.GetLastSavedSlot();
         // A null slot name means there is no save, which shows Start instead of Restart and

@@ -105,7 +105,7 @@ public class TitleMascot : MonoBehaviour
         {
             if (_mascot == null)
             {
-                _mascot = GetComponentInChildren<Image>();
+                _mascot = GetComponentInChildren<Image>(true);
             }
             return _mascot;
         }
@@ -119,7 +119,7 @@ public class TitleMascot : MonoBehaviour
         {
             if (_namePost == null)
             {
-                _namePost = GetComponentInChildren<NamePostView>();
+                _namePost = GetComponentInChildren<NamePostView>(true);
             }
             return _namePost;
         }

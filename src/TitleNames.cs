@@ -25,6 +25,7 @@ public class TitleNames : MonoBehaviour
         {
             var nameInstance = Instantiate(NameListTemplate.gameObject).GetComponent<NamePostView>();
             nameInstance.Set(raw);
+            nameInstance.gameObject.SetActive(true);
             // worldPositionStays false lets the copy take the layout of its new parent.
             nameInstance.transform.SetParent(this.transform, false);
         }

@@ -111,7 +111,7 @@ namespace UnityEngine
                     list.Add(Copy(item, map, depth + 1));
                 return list;
             }
-            if (type.GetCustomAttribute<SerializableAttribute>() != null && type.GetConstructor(Type.EmptyTypes) != null && !type.Namespace.StartsWith("System"))
+            if (type.GetCustomAttribute<SerializableAttribute>() != null && type.GetConstructor(Type.EmptyTypes) != null && !(type.Namespace ?? "").StartsWith("System"))
             {
                 var copy = Activator.CreateInstance(type);
                 map[value] = copy;

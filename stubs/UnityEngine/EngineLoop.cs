@@ -39,6 +39,7 @@ namespace UnityEngine
             _coroutines.Clear();
             _destroyQueue.Clear();
             Exceptions.Clear();
+            _mouseTarget = null;
             SceneBuilders.Clear();
             BuildScenes.Clear();
             BuildScenes.Add("MainScene");
@@ -67,6 +68,7 @@ namespace UnityEngine
             }
             foreach (var c in Live().Where(c => c._started && Enabled(c)))
                 Send(c, "FixedUpdate");
+            SendMouse();
             foreach (var c in Live().Where(c => c._started && Enabled(c)))
                 Send(c, "Update");
             ResumeCoroutines(false);
@@ -101,6 +103,34 @@ namespace UnityEngine
                 Step(deltaTime);
             }
             return condition();
+        }
+
+        static GameObject _mouseTarget;
+
+        /// <summary>OnMouseDown to the collider under the main camera's mouse ray, then OnMouseDrag while held, OnMouseUp on release.</summary>
+        static void SendMouse()
+        {
+            var cam = Camera.main;
+            if (Input.GetMouseButtonDown(0) && cam != null)
+            {
+                var hit = Physics2D.Raycast(cam.ScreenToWorldPoint(Input.mousePosition), Vector2.zero);
+                _mouseTarget = hit.collider != null ? hit.collider.gameObject : null;
+                SendMouse("OnMouseDown");
+            }
+            else if (Input.GetMouseButton(0))
+                SendMouse("OnMouseDrag");
+            if (Input.GetMouseButtonUp(0))
+            {
+                SendMouse("OnMouseUp");
+                _mouseTarget = null;
+            }
+        }
+
+        static void SendMouse(string message)
+        {
+            if (_mouseTarget != null && _mouseTarget.activeInHierarchy)
+                foreach (var c in _mouseTarget._components.OfType<MonoBehaviour>().Where(Enabled).ToList())
+                    Send(c, message);
         }
 
         static List<Behaviour> Live()

@@ -78,7 +78,7 @@ namespace UnityEngine.EventSystems
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
     public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
 
-    /// <summary>RaycastAll gives the active UI objects whose world rect holds the pointer, topmost first.</summary>
+    /// <summary>RaycastAll gives the active raycast-target graphics whose world rect holds the pointer, topmost first.</summary>
     public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get { return Object.FindObjectOfType<EventSystem>(); } }
@@ -89,6 +89,9 @@ namespace UnityEngine.EventSystems
             var corners = new Vector3[4];
             foreach (var rt in Object.FindObjectsOfType<RectTransform>().Reverse())
             {
+                var graphic = rt.GetComponent<UnityEngine.UI.Graphic>();
+                if (graphic == null || !graphic.raycastTarget)
+                    continue;
                 var group = rt.GetComponentInParent<CanvasGroup>();
                 if (group != null && !group.blocksRaycasts)
                     continue;
