@@ -11,9 +11,7 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder { get; set; }
-        public string sortingLayerName { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -21,8 +19,6 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
-        public bool flipX { get; set; }
-        public bool flipY { get; set; }
         public override Bounds bounds
         {
             get
@@ -42,7 +38,6 @@ namespace UnityEngine
         }
         public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5.76f;
-        public Color backgroundColor { get; set; }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
 
         /// <summary>Orthographic: the screen's centre is the camera's position, its height 2 * orthographicSize.</summary>
@@ -84,7 +79,6 @@ namespace UnityEngine
         internal string _name;
         public float normalizedTime { get; internal set; }
         public int fullPathHash { get { return Animator.StringToHash(_name ?? ""); } }
-        public int shortNameHash { get { return fullPathHash; } }
         public bool IsName(string name) { return name == _name; }
     }
 
@@ -143,7 +137,6 @@ namespace UnityEngine
             if (Transitions.TryGetValue(State + ":" + name, out next))
                 Play(next);
         }
-        public void ResetTrigger(string name) { }
         public bool GetBool(string name) { object v; return _values.TryGetValue(name, out v) && (bool)v; }
         public float GetFloat(string name) { object v; return _values.TryGetValue(name, out v) ? (float)v : 0; }
         public int GetInteger(string name) { object v; return _values.TryGetValue(name, out v) ? (int)v : 0; }
@@ -158,11 +151,8 @@ namespace UnityEngine
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
         public bool isPlaying { get; private set; }
-        public bool playOnAwake { get; set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip clip, float volume = 1f) { }
     }
 
     public class Collider : Component
@@ -209,38 +199,23 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
     }
-
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
     public class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
-        public static void ForceUpdateCanvases() { }
     }
 
     public enum VerticalWrapMode { Truncate, Overflow }
     public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-
-    public class Font : Object { }
 
     public struct TextGenerationSettings
     {
-        public Font font;
         public int fontSize;
         public float lineSpacing;
         public Vector2 generationExtents;
         public VerticalWrapMode verticalOverflow;
         public HorizontalWrapMode horizontalOverflow;
-        public bool richText;
-        public float scaleFactor;
-        public TextAnchor textAnchor;
     }
 
     public struct UILineInfo

@@ -369,7 +369,6 @@ namespace UnityEngine
 
     public class YieldInstruction { }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float Seconds;

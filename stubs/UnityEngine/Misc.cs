@@ -22,9 +22,6 @@ namespace UnityEngine
         }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
@@ -39,7 +36,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
@@ -71,9 +67,6 @@ namespace UnityEngine
         public static bool isMobilePlatform { get; set; }
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static string version { get; set; } = "1.0";
-        public static int targetFrameRate { get; set; }
-        public static bool runInBackground { get; set; }
-        public static string QuitCalled;
         public static string OpenedUrl;
         public static bool HasQuit;
 
@@ -105,7 +98,6 @@ namespace UnityEngine
             }
             set { _persistentDataPath = value; }
         }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
         public static void Quit() { HasQuit = true; }
         public static void OpenURL(string url) { OpenedUrl = url; }
@@ -120,21 +112,10 @@ namespace UnityEngine
         public static int width { get; set; } = 2048;
         public static int height { get; set; } = 1152;
         public static bool fullScreen { get; set; }
-        public static float dpi { get; set; } = 96;
-        public static int sleepTimeout { get; set; }
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
-    public static class SleepTimeout { public const int NeverSleep = -1; }
-
-    public enum KeyCode { None, Escape = 27, Space = 32, Return = 13, F1 = 282, F2, F3, F4, F5, Mouse0 = 323 }
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch
-    {
-        public Vector2 position;
-        public TouchPhase phase;
-        public int fingerId;
-    }
+    public enum KeyCode { None, F1 = 282 }
 
     /// <summary>Input the host or a test sets; the per-frame presses clear after each frame.</summary>
     public static class Input
@@ -145,14 +126,10 @@ namespace UnityEngine
         public static readonly HashSet<int> ButtonsDown = new HashSet<int>();
         public static readonly HashSet<int> ButtonsHeld = new HashSet<int>();
         public static readonly HashSet<int> ButtonsUp = new HashSet<int>();
-        public static int touchCount { get { return 0; } }
-        public static Touch GetTouch(int i) { return new Touch(); }
         public static bool GetKeyDown(KeyCode key) { return KeysDown.Contains(key); }
-        public static bool GetKey(KeyCode key) { return KeysDown.Contains(key); }
         public static bool GetMouseButtonDown(int button) { return ButtonsDown.Contains(button); }
         public static bool GetMouseButton(int button) { return ButtonsHeld.Contains(button); }
         public static bool GetMouseButtonUp(int button) { return ButtonsUp.Contains(button); }
-        public static float GetAxis(string axis) { return 0; }
         internal static void EndFrame()
         {
             KeysDown.Clear();
@@ -178,7 +155,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static bool supportsVibration { get; set; }
-        public static string deviceUniqueIdentifier { get; set; } = "device";
     }
 
     public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
@@ -192,7 +168,6 @@ namespace UnityEngine
             PlayedMovies.Add(path);
             return true;
         }
-        public static void Vibrate() { }
     }
 
     public static class Gizmos
@@ -207,16 +182,10 @@ namespace UnityEngine
     public class SerializeField : Attribute { }
     public class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
     public class PropertyAttribute : Attribute { }
     public class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     public class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
     public class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
-    public class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-    public class ContextMenu : Attribute { public ContextMenu(string name) { } }
     public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class RequireComponent : Attribute

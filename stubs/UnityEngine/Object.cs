@@ -14,7 +14,6 @@ namespace UnityEngine
     {
         internal bool _destroyed;
         public string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
         static bool Alive(Object o) { return !ReferenceEquals(o, null) && !o._destroyed; }
         public static bool operator ==(Object a, Object b)
@@ -27,7 +26,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return Alive(o); }
         public override bool Equals(object o) { return o is Object ? this == (Object)o : o == null && !Alive(this); }
         public override int GetHashCode() { return base.GetHashCode(); }
-        public int GetInstanceID() { return base.GetHashCode(); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         /// <summary>Takes effect at the end of the frame, as in the engine.</summary>
@@ -83,7 +81,6 @@ namespace UnityEngine
         }
     }
 
-    public enum HideFlags { None = 0, HideAndDontSave = 61, DontSave = 52 }
     public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
@@ -247,8 +244,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, null, routine); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutine(this, null, null); }
         public void Invoke(string method, float time) { StartCoroutine(EngineLoop.InvokeLater(this, method, time)); }
-        public void CancelInvoke() { }
-        public bool useGUILayout { get; set; }
         public static void print(object message) { Debug.Log(message); }
     }
 

@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
         readonly int _handle;
         public string name { get; private set; }
         internal Scene(string name) { this.name = name; _handle = ++_handles; }
-        public bool isLoaded { get { return name != null; } }
-        public bool IsValid() { return name != null; }
         public GameObject[] GetRootGameObjects()
         {
             var self = this;

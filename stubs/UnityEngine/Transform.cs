@@ -48,10 +48,6 @@ namespace UnityEngine
                 EngineLoop.SendActivate(gameObject);
         }
         public void SetAsLastSibling() { if (_parent != null) { _parent._children.Remove(this); _parent._children.Add(this); } }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetSiblingIndex(int index) { if (_parent != null) { _parent._children.Remove(this); _parent._children.Insert(System.Math.Min(index, _parent._children.Count), this); } }
-        public int GetSiblingIndex() { return _parent == null ? 0 : _parent._children.IndexOf(this); }
-        public bool IsChildOf(Transform other) { for (var t = this; t != null; t = t._parent) if (t == other) return true; return false; }
 
         /// <summary>A path of child names separated by '/'.</summary>
         public Transform Find(string path)
@@ -86,7 +82,6 @@ namespace UnityEngine
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
@@ -122,7 +117,6 @@ namespace UnityEngine
             get { return new Vector2(localPosition.x, localPosition.y); }
             set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
         }
-        public Vector3 anchoredPosition3D { get { return localPosition; } set { localPosition = value; } }
 
         public Rect rect
         {
@@ -149,13 +143,6 @@ namespace UnityEngine
             sizeDelta = max - min;
             anchoredPosition = min + Vector2.Scale(sizeDelta, pivot);
         }
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            var d = sizeDelta;
-            if (axis == Axis.Horizontal) d.x = size; else d.y = size;
-            sizeDelta = d;
-        }
-        public enum Axis { Horizontal, Vertical }
 
         public void GetLocalCorners(Vector3[] corners)
         {

@@ -43,7 +43,6 @@ namespace UnityEngine.EventSystems
     public class BaseEventData
     {
         public BaseEventData(EventSystem eventSystem) { }
-        public GameObject selectedObject { get; set; }
         public bool used { get; private set; }
         public void Use() { used = true; }
     }
@@ -55,11 +54,6 @@ namespace UnityEngine.EventSystems
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public GameObject pointerPress { get; set; }
-        public GameObject pointerEnter { get; set; }
-        public int clickCount { get; set; } = 1;
-        public bool dragging { get; set; }
     }
 
     public struct RaycastResult
@@ -70,7 +64,6 @@ namespace UnityEngine.EventSystems
 
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
     public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
     public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
@@ -102,7 +95,6 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        public bool IsPointerOverGameObject() { return false; }
     }
 }
 
@@ -114,9 +106,6 @@ namespace UnityEngine.UI
         public virtual Material material { get; set; }
         public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
-        public void SetAllDirty() { }
-        public void SetVerticesDirty() { }
     }
 
     public class MaskableGraphic : Graphic { }
@@ -124,45 +113,28 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         public virtual string text { get; set; } = "";
-        public Font font { get; set; }
         public int fontSize { get; set; } = 14;
         public float lineSpacing { get; set; } = 1f;
-        public FontStyle fontStyle { get; set; }
-        public TextAnchor alignment { get; set; }
-        public bool supportRichText { get; set; } = true;
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
-        public float preferredHeight { get { var g = new TextGenerator(); var s = GetGenerationSettings(new Vector2(rectTransform.rect.width, 0)); s.verticalOverflow = VerticalWrapMode.Overflow; g.Populate(text, s); return g.lineCount * fontSize * lineSpacing; } }
         public TextGenerationSettings GetGenerationSettings(Vector2 extents)
         {
             return new TextGenerationSettings
             {
-                font = font, fontSize = fontSize, lineSpacing = lineSpacing, generationExtents = extents,
-                verticalOverflow = verticalOverflow, horizontalOverflow = horizontalOverflow, richText = supportRichText, scaleFactor = 1f, textAnchor = alignment
+                fontSize = fontSize, lineSpacing = lineSpacing, generationExtents = extents,
+                verticalOverflow = verticalOverflow, horizontalOverflow = horizontalOverflow
             };
         }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
-        public Type type { get; set; }
-        public float fillAmount { get; set; } = 1f;
-        public bool preserveAspect { get; set; }
-        public void SetNativeSize() { }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture { get; set; }
     }
 
     public class Selectable : UIBehaviour
     {
         public bool interactable { get; set; } = true;
-        public Graphic targetGraphic { get; set; }
         public virtual void Select() { }
     }
 
@@ -179,16 +151,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
         public virtual string text { get; set; } = "";
-        public int characterLimit { get; set; }
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public void ActivateInputField() { }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        public bool allowSwitchOff { get; set; }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -196,7 +159,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         bool _isOn;
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public ToggleGroup group { get; set; }
         public bool isOn
         {
             get { return _isOn; }
@@ -254,19 +216,6 @@ namespace UnityEngine.UI
         public RectTransform content { get; set; }
         public RectTransform viewport { get; set; }
         public Scrollbar verticalScrollbar { get; set; }
-        public float verticalNormalizedPosition { get; set; } = 1f;
-        public float horizontalNormalizedPosition { get; set; }
-    }
-
-    public class LayoutElement : UIBehaviour
-    {
-        public float preferredHeight { get; set; } = -1;
-        public float preferredWidth { get; set; } = -1;
-    }
-
-    public static class LayoutRebuilder
-    {
-        public static void ForceRebuildLayoutImmediate(RectTransform rect) { }
     }
 
     public struct UIVertex
@@ -274,7 +223,6 @@ namespace UnityEngine.UI
         public Vector3 position;
         public Color32 color;
         public Vector2 uv0;
-        public static UIVertex simpleVert { get { return new UIVertex { color = Color.white }; } }
     }
 
     /// <summary>The vertices of a graphic's mesh, for effects to read and recolour.</summary>
