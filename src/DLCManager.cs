@@ -40,7 +40,7 @@ public class DLCManager : BaseManager<DLCManager>
     }
 
     /// <summary>
-    /// Reports the purchase of the dlc as successful.
+    /// Hands the purchase of the dlc on to the platform's strategy.
     /// </summary>
     /// <param name="dlcId">The dlc's id</param>
     public static bool BuyDlc(int dlcId)
