@@ -13,9 +13,7 @@ static class Kit
 {
     public static T Add<T>(Component parent) where T : Component
     {
-        var go = new GameObject(typeof(T).Name, typeof(RectTransform));
-        go.transform.SetParent(parent == null ? null : parent.transform, false);
-        return go.GetComponent<T>() ?? go.AddComponent<T>();
+        return SceneTest.Make<T>(null, parent == null ? null : parent.transform);
     }
 
     public static GameObject Go(Component parent) { return Add<RectTransform>(parent).gameObject; }

@@ -28,7 +28,7 @@ public abstract class SceneTest : IDisposable
     }
 
     /// <summary>A new object holding a component of type T, under the given parent.</summary>
-    protected static T Make<T>(string name = null, Transform parent = null) where T : Component
+    internal static T Make<T>(string name = null, Transform parent = null) where T : Component
     {
         var go = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
         if (parent != null)
