@@ -138,7 +138,7 @@ public class DialogsLayer : LayerBase
     }
 
     // whether or not need remove first log member
-    while (_dialogLogMembers.Count >= 8)
+    while (_dialogLogMembers.Count >= MaxLogs)
     {
       var firstLog = _dialogLogMembers[0];
       Destroy(firstLog.gameObject);

@@ -19,4 +19,15 @@ public class IconDialogue : UIDialogueBase<IconDialogue> {
     public void Open(InitDelegate init) {
         init(Title, Description, Icon, ref _onComplete);
     }
+
+    /// <summary>
+    /// Runs the completion callback once, when the initializer set one, then closes.
+    /// </summary>
+    public override void Close() {
+        var complete = _onComplete;
+        _onComplete = null;
+        if (complete != null)
+            complete();
+        base.Close();
+    }
 }

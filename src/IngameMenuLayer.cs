@@ -88,7 +88,7 @@ public class IngameMenuLayer : LayerBase
         InstantiatePanel(AchievementsPrefab, AchievementsPanel.transform);
         InstantiatePanel(SavesPrefab, SavesPanel.transform);
 
-        _achievementsPanel = AchievementsPanel.GetComponentInChildren<AchievementsPanel>();
+        _achievementsPanel = AchievementsPanel.GetComponentInChildren<AchievementsPanel>(true);
 
         // These subscriptions are made on static events and are never removed in this class, so
         // each instantiation adds one more handler.

@@ -102,9 +102,11 @@ public static class SaveLoadManager
             .FirstOrDefault();
     }
 
+    /// <summary>
+    /// Saves the objects registered at the scene's load, as they are.
+    /// </summary>
     public static void SaveToSlot(string id, string name)
     {
-        RegisterObjects();
         var scene = SceneManager.GetActiveScene().name;
         var slot = new JSONObject(
             new JOPair("name", name),

@@ -137,10 +137,12 @@ public class TutorialOverlay : MonoBehaviour, IPointerClickHandler {
                     InstantiateTutorial(NextPhase, _continueAction);
                     Destroy(gameObject);
                 } else {
-                    // This runs every frame until the menu closes, so each frame starts another
-                    // coroutine. The continue action can therefore fire more than once.
-                    if (_continueAction != null)
+                    // The wait starts once: the action is handed to it and cleared here, so the
+                    // continue action runs once, when the menu has closed.
+                    if (_continueAction != null) {
                         StartCoroutine(WaitForMenuClosing(_continueAction));
+                        _continueAction = null;
+                    }
                 }
             }
         }

@@ -32,9 +32,8 @@ public class TutorialTooltipController : MonoBehaviour {
 		// Color takes 0–1 components, so 255 saturates to full white.
 		ArrowPassive.color = new Color(255, 255, 255, _currentFractionGlow);
 		ArrowActive.color = new Color(255, 255, 255, 1);
-		// Movement also uses ArrowGlowPeriod, not ArrowMovePeriod. The offset stays within ±0.5 ×
-		// ArrowShiftSize.
-		_currentFractionMove = Mathf.Sin(Mathf.PI * ((Time.time - _timeStart) / ArrowGlowPeriod)) * 0.5f;
+		// Movement takes ArrowMovePeriod. The offset stays within ±0.5 × ArrowShiftSize.
+		_currentFractionMove = Mathf.Sin(Mathf.PI * ((Time.time - _timeStart) / ArrowMovePeriod)) * 0.5f;
 
 		if (!IsVertical)
 			ArrowActive.GetComponent<RectTransform>().anchoredPosition = new Vector2(_startposition.x + ArrowShiftSize * _currentFractionMove, _startposition.y);

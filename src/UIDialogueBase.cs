@@ -18,7 +18,7 @@ public class UIDialogueBase<T> : MonoBehaviour, IUIDialogue where T : UIDialogue
     
     /// <summary>
     /// Only a prefab, with a null prefab field, can spawn a copy. Calling Open on a spawned copy
-    /// returns null. Callers get the prefab back, not the new instance.
+    /// returns null. Callers get the new instance back.
     /// </summary>
     public virtual T Open() {
         if (prefab != null)
@@ -26,7 +26,7 @@ public class UIDialogueBase<T> : MonoBehaviour, IUIDialogue where T : UIDialogue
         UIDialogueBase<T> inst = Instantiate(this);
         inst.prefab = this;
         BaseManager<DialogueManager>.Instance.PushDialogue(inst);
-        return this as T;
+        return inst as T;
     }
 
     public virtual void Close() {

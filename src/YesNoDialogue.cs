@@ -20,10 +20,11 @@ public class YesNoDialogue : UIDialogueBase<YesNoDialogue> {
     protected System.Action<DialogueResult> _completeCallback;
 
     /// <summary>
-    /// Left empty here, so _completeCallback stays null unless a subclass overrides this and sets
-    /// it.
+    /// Shows the title and keeps the callback that the buttons report to.
     /// </summary>
     public virtual void Open(string title, System.Action<DialogueResult> complete) {
+        TxtTitle.text = title;
+        _completeCallback = complete;
     }
     protected override void Awake() {
         base.Awake();

@@ -7,51 +7,44 @@ using Result = YesNoDialogue.DialogueResult;
 
 public class DialogueTests : SceneTest
 {
-    /// <summary>A yes/no dialogue as the game derives one.</summary>
-    class AskDialogue : YesNoDialogue
-    {
-        public override void Open(string title, Action<Result> complete)
-        {
-            TxtTitle.text = title;
-            _completeCallback = complete;
-        }
-    }
-
-    static T Prefab<T>() where T : YesNoDialogue
+    /// <summary>The dialogue manager holding its yes/no and icon dialogue prefabs, as the scene holds them.</summary>
+    static DialogueManager Manager()
     {
         var holder = new GameObject("Prefabs", typeof(RectTransform));
         holder.SetActive(false);
-        var d = Kit.Add<T>(holder.transform);
+        var manager = DialogueManager.Instance;
+        var d = manager.DlgYesNo = Kit.Add<YesNoDialogue>(holder.transform);
         d.BtnYes = Kit.Add<Button>(d);
         d.BtnNo = Kit.Add<Button>(d);
         d.TxtTitle = Kit.Add<Text>(d);
-        return d;
+        var icon = manager.DlgIconSmall = Kit.Add<IconDialogue>(holder.transform);
+        icon.Title = Kit.Add<Text>(icon);
+        icon.Description = Kit.Add<Text>(icon);
+        icon.Icon = Kit.Add<Image>(icon);
+        return manager;
     }
 
     /// <summary>J18: dialogues stack, report and close; icon popups continue.</summary>
     [Fact]
     public void DialoguesStackReportAndIconPopupContinues()
     {
-        var ask = Prefab<AskDialogue>();
-        var manager = DialogueManager.Instance;
+        var manager = Manager();
         Assert.Null(manager.Current);
-        Assert.Same(ask, ask.Open());
-        var first = (AskDialogue)manager.Current;
-        Assert.NotSame(ask, first);
-        Assert.True(first.gameObject.activeInHierarchy);
-        Assert.Null(first.Open());
         var results = new List<Result>();
+        var first = manager.DlgYesNo.Open();
         first.Open("Quit?", results.Add);
+        Assert.Same(first, manager.Current);
+        Assert.True(first != manager.DlgYesNo && first.gameObject.activeInHierarchy);
+        Assert.Null(first.Open());
         first.BtnYes.OnPointerClick(null);
         first.BtnNo.OnPointerClick(null);
         Assert.Equal(new[] { Result.Yes, Result.No }, results);
         Assert.Equal("Quit?", first.TxtTitle.text);
-        ask.Open();
-        var second = manager.Current;
-        Assert.NotSame(first, second);
+        var second = manager.DlgYesNo.Open();
+        Assert.Same(second, manager.Current);
         manager.CloseTop();
         EngineLoop.Step();
-        Assert.True((AskDialogue)second == null && first != null);
+        Assert.True(second == null && first != null);
         Assert.Same(first, manager.Current);
         manager.CloseTop();
         EngineLoop.Step();
@@ -60,14 +53,18 @@ public class DialogueTests : SceneTest
         first.BtnYes.onClick.Invoke();
         Assert.Equal(2, results.Count);
 
-        var icon = Kit.Add<IconDialogue>(null);
-        icon.Title = Kit.Add<Text>(icon);
-        icon.Description = Kit.Add<Text>(icon);
-        icon.Icon = Kit.Add<Image>(icon);
         var sprite = Sprite.Create(null, default, default);
-        icon.Open((Text title, Text text, Image image, ref Action done) => { title.text = "T"; text.text = "D"; image.sprite = sprite; });
+        var done = 0;
+        var icon = manager.DlgIconSmall.Open();
+        icon.Open((Text title, Text text, Image image, ref Action complete) => { title.text = "T"; text.text = "D"; image.sprite = sprite; complete = () => done++; });
         Assert.Equal("TD", icon.Title.text + icon.Description.text);
         Assert.Same(sprite, icon.Icon.sprite);
+        Assert.Same(icon, manager.Current);
+        manager.CloseTop();
+        EngineLoop.Step();
+        Assert.True(icon == null && done == 1);
+        manager.DlgIconSmall.Open();
+        manager.CloseTop();
         Assert.Null(manager.Current);
 
         var panel = Kit.IconPanel(null);
@@ -84,21 +81,6 @@ public class DialogueTests : SceneTest
         Assert.Equal("ach", continued);
         Assert.False(panel.Hide());
         Assert.Equal("ach", continued);
-        Assert.Empty(EngineLoop.Exceptions);
-    }
-
-    /// <summary>J18: the base yes/no dialogue reports nothing.</summary>
-    [Fact]
-    public void PlainYesNoReportsNothing()
-    {
-        var plain = Prefab<YesNoDialogue>();
-        plain.Open();
-        var dlg = (YesNoDialogue)DialogueManager.Instance.Current;
-        var called = false;
-        dlg.Open("t", r => called = true);
-        dlg.BtnYes.OnPointerClick(null);
-        Assert.False(called);
-        Assert.Equal("", dlg.TxtTitle.text);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

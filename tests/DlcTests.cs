@@ -6,6 +6,7 @@ using PNetJson;
 using Steamworks;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -34,16 +35,6 @@ public class DlcTests : SceneTest
         return Path.Combine(DataPath, bundle);
     }
 
-    static MainMenuLayer.EpisodeUiData Episode(MainMenuLayer menu, int n)
-    {
-        var p = menu.transform;
-        var ep = new MainMenuLayer.EpisodeUiData { Number = n, Download = Make<Button>("D", p), ProgressBar = Make<Slider>("P", p), Delete = Make<Button>("X", p), Buy = Make<Button>("B", p), Check = new GameObject("C"), Coming = new GameObject("S") };
-        ep.Download.onClick.AddListener(() => menu.OnDownload(n));
-        ep.Delete.onClick.AddListener(() => menu.OnClear(n));
-        ep.Buy.onClick.AddListener(() => menu.OnBuy(n));
-        return ep;
-    }
-
     static bool[] Shown(MainMenuLayer.EpisodeUiData e)
     {
         return new[] { e.Coming, e.Buy.gameObject, e.Download.gameObject, e.ProgressBar.gameObject, e.Delete.gameObject, e.Check }.Select(g => g.activeSelf).ToArray();
@@ -54,31 +45,15 @@ public class DlcTests : SceneTest
     public void MenuDownloadsBuysAndClearsChapters()
     {
         Server();
-        var root = new GameObject("Layers", typeof(RectTransform));
-        root.SetActive(false);
-        var message = Make<MessageLayer>("Message", root.transform);
-        message.Header = Make<Text>("H", message.transform);
-        message.Message = Make<Text>("M", message.transform);
-        message.Icon = Make<Image>("I", message.transform);
-        message.Overlay = new GameObject("O");
-        message.Overlay.transform.SetParent(message.transform);
-        message.ButtonsRoot = Make<RectTransform>("Buttons", message.transform);
-        message.ButtonPrefab = Make<Button>("Button", message.transform);
-        Make<Text>("T", message.ButtonPrefab.transform);
-        message.ButtonPrefab.gameObject.SetActive(false);
-        root.AddComponent<LayersRoot>().Layers = new LayerBase[] { message };
-        root.SetActive(true);
-
-        var go = new GameObject("Menu", typeof(RectTransform));
-        go.SetActive(false);
-        var menu = go.AddComponent<MainMenuLayer>();
-        menu.Overlay = new GameObject("Overlay");
-        menu.SavesPanel = new GameObject("Saves");
-        menu.AchievementsPanel = new GameObject("Achievements");
-        menu.SettingsPanel = new GameObject("Settings");
-        menu.TestButton = new GameObject("Test");
-        menu.Episodes = new[] { Episode(menu, 1), Episode(menu, 3), Episode(menu, 4) };
-        go.SetActive(true);
+        Kit.Root();
+        var menu = LayersManager.Push<MainMenuLayer>();
+        foreach (var ep in menu.Episodes)
+        {
+            var n = ep.Number;
+            ep.Download.onClick.AddListener(() => menu.OnDownload(n));
+            ep.Delete.onClick.AddListener(() => menu.OnClear(n));
+            ep.Buy.onClick.AddListener(() => menu.OnBuy(n));
+        }
         EngineLoop.Step();
         var (one, three, four) = (menu.Episodes[0], menu.Episodes[1], menu.Episodes[2]);
         Assert.Equal(new[] { false, false, true, false, false, false }, Shown(one));
@@ -121,7 +96,7 @@ public class DlcTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J11: a refused install or uninstall, a shared bundle kept, a download stopped midway; Steam and PC answers.</summary>
+    /// <summary>J11: a refused install or uninstall, a chapter's scene loaded only through its bundles, a shared bundle kept, a download stopped midway; Steam and PC answers.</summary>
     [Fact]
     public void DlcRulesSharedBundlesStoppedDownloadAndDesktopStrategies()
     {
@@ -133,6 +108,11 @@ public class DlcTests : SceneTest
 
         Assert.True(DLCManager.InstallDlc(2));
         Assert.True(EngineLoop.RunUntil(() => DLCManager.GetStatus(2) == DLCStatus.Installed, 20));
+        SceneManager.LoadScene("Day03");
+        EngineLoop.Step();
+        Assert.Equal("Start", SceneManager.GetActiveScene().name);
+        DLCManager.LoadSceneAsync("Day03").allowSceneActivation = true;
+        Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == "Day03", 20));
         Assert.True(DLCManager.InstallDlc(1));
         EngineLoop.Step();
         Assert.Equal(DLCStatus.Downloading, DLCManager.GetStatus(1));

@@ -46,7 +46,7 @@ public class EffectsTests : SceneTest
     [Fact]
     public void FogPendulumAndMaskShowFollowTheCameraAndRestore()
     {
-        Screen.SetResolution(2048, 1152, false);
+        Screen.width = 2048; Screen.height = 1152;
         var loc = EffectLocation();
 
         var fogGo = Inactive("Fog");

@@ -87,6 +87,9 @@ static class Kit
         ing.Header.AllowedTopLayers = new LayerBase[] { exit, popup, book, msg };
         ing.Header.OnCloseHandler = new UnityEvent();
         ing.SettingsPanel = Go(t); ing.ItemsPanel = Go(t); ing.AchievementsPanel = Go(t); ing.SavesPanel = Go(t);
+        // A closed menu holds its panel containers closed.
+        foreach (var panel in new[] { ing.SettingsPanel, ing.ItemsPanel, ing.AchievementsPanel, ing.SavesPanel })
+            panel.SetActive(false);
         ing.DebugPanel = Go(t);
         ing.TutorialPlace = Add<RectTransform>(t);
         ing.IconDialog = IconPanel(t);
@@ -158,6 +161,7 @@ public class LayersTests : SceneTest
         LayersManager.Pop<LanguageSelectLayer>();
         Assert.True(over == LayersManager.TopLayer && !lang.gameObject.activeSelf);
 
+        Assert.Null(SceneManager.LoadSceneAsync("Day01"));
         Kit.InstallChapter1();
         Action build = () => { Kit.Flow<SceneLoaded>("loaded"); new GameObject("Chest").AddComponent<SaveableObject>(); };
         EngineLoop.SceneBuilders["Day01"] = build;

@@ -76,6 +76,7 @@ public class MainMenuTests : SceneTest
         Assert.True(Kit.Loaded("Start"));
         Assert.Equal(7f, VariablesManager.Instance.GetValue("x"));
 
+        EngineLoop.BuildScenes.Add("Day04");
         UnityEngine.SceneManagement.SceneManager.LoadScene("Day04");
         EngineLoop.Step();
         SaveLoadManager.SaveToSlot("M3", "new");

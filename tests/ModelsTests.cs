@@ -41,7 +41,7 @@ public class ModelsTests : SceneTest
     static string[] Titles(Transform content)
     {
         return content.Cast<Transform>().Where(t => t.gameObject.activeSelf)
-            .Select(t => t.Find("Title").GetComponent<Text>().text).ToArray();
+            .Select(t => t.GetComponentInChildren<Text>().text).ToArray();
     }
 
     static LayersRoot Root(params LayerBase[] layers)
@@ -101,43 +101,9 @@ public class ModelsTests : SceneTest
     {
         OwlLocalization.SetActiveLanguage("en");
         ClearEvent(typeof(AchievementsManager), "AchievementReceived");
-        var holder = Go("Prefabs", null, false).transform;
-        var achPanel = Panel<AchievementsPanel>(holder, out var content);
-        achPanel.gameObject.SetActive(true);
-        achPanel.SlotPrefab = Slot<AchievementSlot>(holder, (s, t, i, l) => { s.Title = t; s.IconImage = i; s.LockImage = l; });
-        achPanel.IconDialogue = Go("Detail", achPanel.transform, false);
-        achPanel.Icon = Make<Image>("Icon", achPanel.IconDialogue.transform);
-        achPanel.Title = Make<Text>("Title", achPanel.IconDialogue.transform);
-        achPanel.Description = Make<Text>("Text", achPanel.IconDialogue.transform);
-
-        var menu = Make<IngameMenuLayer>("Menu", holder);
-        var m = menu.transform;
-        menu.SettingsPanel = Go("Settings", m, false);
-        menu.ItemsPanel = Go("Items", m, false);
-        menu.AchievementsPanel = Go("Achievements", m, false);
-        menu.SavesPanel = Go("Saves", m, false);
-        menu.DebugPanel = Go("Debug", m);
-        menu.SettingsPrefab = menu.SavesPrefab = Make<RectTransform>("Blank", holder);
-        menu.AchievementsPrefab = (RectTransform)achPanel.transform;
-        menu.ExitToggle = Make<Toggle>("Exit", m);
-        menu.SettingsToggle = Make<Toggle>("SettingsT", m);
-        menu.ItemsToggle = Make<Toggle>("ItemsT", m);
-        menu.AchievementsToggle = Make<Toggle>("AchievementsT", m);
-        menu.SavesToggle = Make<Toggle>("SavesT", m);
-        menu.CloseButton = Make<Button>("Close", m);
-        var d = menu.IconDialog = Make<IconDialoguePanel>("IconDialog", m);
-        d.TitleAchievment = Go("TitleA", d.transform);
-        d.TitleItem = Go("TitleI", d.transform);
-        d.DescriptionBig = Go("Big", d.transform);
-        d.DescriptionSmall = Go("Small", d.transform);
-        d.DescriptionTextBig = d.DescriptionBig.AddComponent<Text>();
-        d.DescriptionTextSmall = d.DescriptionSmall.AddComponent<Text>();
-        d.Icon = Make<Image>("Icon", d.transform);
-        d.gameObject.SetActive(false);
-        Root(menu);
-
-        menu = LayersManager.Push<IngameMenuLayer>();
-        d = menu.IconDialog;
+        Kit.Root();
+        var menu = LayersManager.Push<IngameMenuLayer>();
+        var d = menu.IconDialog;
         var continued = 0;
         AchievementsManager.Instance.Unlock(() => continued++, "ach_2");
         Assert.True(d.gameObject.activeInHierarchy && d.TitleAchievment.activeSelf && d.DescriptionSmall.activeSelf);
@@ -151,7 +117,7 @@ public class ModelsTests : SceneTest
 
         menu.ShowAchievements(true);
         EngineLoop.Step();
-        content = menu.AchievementsPanel.GetComponentInChildren<ScrollRect>().content;
+        var content = menu.AchievementsPanel.GetComponentInChildren<ScrollRect>().content;
         Assert.Equal(Enumerable.Range(1, 21).Select(i => "Achievement " + i), Titles(content));
         var slots = content.GetComponentsInChildren<AchievementSlot>();
         Assert.False(slots[1].LockImage.gameObject.activeSelf);

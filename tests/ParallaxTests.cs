@@ -18,7 +18,7 @@ public class ParallaxTests : SceneTest
     {
         GameSettings.Parallax = true;
         BaseManager<VideoManager>.Instance.IsPlaying = false;
-        Screen.SetResolution(2048, 1152, false);
+        Screen.width = 2048; Screen.height = 1152;
         var layer = Layer(new Vector3(1, 2, 0));
         var view = Make<OwlView>();
         Input.acceleration = new Vector3(0.1f, -0.05f, 0);
@@ -36,10 +36,10 @@ public class ParallaxTests : SceneTest
         Assert.Equal(5.76f, view.ViewSize, 3);
         try
         {
-            Screen.SetResolution(1024, 768, false);
+            Screen.width = 1024; Screen.height = 768;
             EngineLoop.Step();
             Assert.Equal(7.68f, view.ViewSize, 3);
-            Screen.SetResolution(2400, 1000, false);
+            Screen.width = 2400; Screen.height = 1000;
             EngineLoop.Step();
             Assert.Equal(5.76f, view.ViewSize, 3);
             Input.KeysDown.Add(KeyCode.F1);
@@ -52,7 +52,7 @@ public class ParallaxTests : SceneTest
         }
         finally
         {
-            Screen.SetResolution(2048, 1152, false);
+            Screen.width = 2048; Screen.height = 1152;
         }
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -146,6 +146,8 @@ public class SaveLoadTests : MenuSceneTest
         anim.Parameters.Add(new AnimatorControllerParameter { name = "Count", type = AnimatorControllerParameterType.Int });
         anim.Play("Idle");
         Put<SaveableObject>("Hint", stage);
+        var overlay = Put<InteractiveOverlay>("Overlay", stage);
+        typeof(InteractiveOverlay).GetField("_colliders", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(overlay, new InteractiveOverlay.ColliderData[0]);
         for (var i = 0; i < coins; i++)
             Put<TransformSaveableState>("Coin", stage);
         Put<CameraSaveableState>("Camera");
@@ -162,15 +164,18 @@ public class SaveLoadTests : MenuSceneTest
         handler.ParentBlock = block;
     }
 
+    /// <summary>Enters a scene of the build and registers its objects, as LoadingLayer does.</summary>
     static void Enter(string scene, System.Action build = null)
     {
         if (build != null)
             EngineLoop.SceneBuilders[scene] = build;
+        EngineLoop.BuildScenes.Add(scene);
         SceneManager.LoadScene(scene);
         EngineLoop.Step();
+        SaveLoadManager.RegisterObjects();
     }
 
-    /// <summary>J9: a manual slot asks a name and saves scene, variables and states; its click loads them back.</summary>
+    /// <summary>J9: a manual slot asks a name and saves scene, variables and states as they are; its click loads them back.</summary>
     [Fact]
     public void ManualSlotSavesAndLoadRestoresScene()
     {
@@ -185,6 +190,8 @@ public class SaveLoadTests : MenuSceneTest
         door.SetFloat("Speed", 0.5f);
         door.SetInteger("Count", 3);
         Find<SaveableObject>("Hint").gameObject.SetActive(false);
+        var overlay = SaveLoadManager.GetObjectById("Stage/Overlay").gameObject;
+        overlay.SetActive(true);
         var cameras = FungusManager.Instance.CameraManager;
         cameras.FadeToView(Find<Camera>("Camera"), Find<View>("View"), 0f);
 
@@ -197,10 +204,12 @@ public class SaveLoadTests : MenuSceneTest
         popup.NameField.text = "Hall";
         popup.SaveButtonClick();
         Assert.False(LayersManager.Contains<PopupSaveLayer>());
+        Assert.True(overlay.activeSelf);
         var file = JSONValue.Parse(File.ReadAllText(SaveLoadManager.GetFilePath("M3")));
+        Assert.True((bool)file["objects"]["Stage/Overlay"]["active"]);
         Assert.Equal("Day05", (string)file["scene"]);
         Assert.Equal(7f, (float)file["variables"]["gold"]);
-        Assert.Equal(new[] { "Camera", "Stage/Door", "Stage/Hint", "Stage/Lamp", "Stage/Owl", "hall_view" },
+        Assert.Equal(new[] { "Camera", "Stage/Door", "Stage/Hint", "Stage/Lamp", "Stage/Overlay", "Stage/Owl", "hall_view" },
             file["objects"].Obj.Select(p => p.Key).OrderBy(k => k, System.StringComparer.Ordinal));
         Assert.Equal("M3", SaveLoadManager.GetLastSavedSlot());
 
@@ -223,6 +232,7 @@ public class SaveLoadTests : MenuSceneTest
         Assert.Equal(0.5f, door.GetFloat("Speed"));
         Assert.Equal(3, door.GetInteger("Count"));
         Assert.False(SaveLoadManager.GetObjectById("Stage/Hint").gameObject.activeSelf);
+        Assert.True(SaveLoadManager.GetObjectById("Stage/Overlay").gameObject.activeSelf);
         Assert.Same(Find<View>("View"), cameras.GetView());
         Assert.Equal(3f, Find<Camera>("Camera").orthographicSize);
         Assert.Equal(7f, VariablesManager.Instance.GetValue("gold"));

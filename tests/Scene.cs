@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -19,6 +21,9 @@ public abstract class SceneTest : IDisposable
         Directory.CreateDirectory(DataPath);
         Application.persistentDataPath = DataPath;
         EngineLoop.Reset();
+        // The engine's loaded bundles went with the reset; the game's record of them goes too.
+        typeof(AssetBundleManager).GetField("_loaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, new Dictionary<string, AssetBundle>());
+        SaveLoadManager.RegisterObjects();
     }
 
     public void Dispose()

@@ -130,7 +130,7 @@ public class StoryTests : SceneTest
     [Fact]
     public void OverlayClickReachesPartOrBlinksArrows()
     {
-        Screen.SetResolution(2048, 1152, false);
+        Screen.width = 2048; Screen.height = 1152;
         new GameObject("Camera").AddComponent<Camera>().tag = "MainCamera";
         var overlay = new GameObject("Overlay").AddComponent<InteractiveOverlay>();
         var part = new GameObject("Part");

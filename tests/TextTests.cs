@@ -87,11 +87,12 @@ public class TextTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J15: log entries build from the static calls, flush wrapped, at most 8 kept.</summary>
+    /// <summary>J15: log entries build from the static calls, flush wrapped, at most MaxLogs kept.</summary>
     [Fact]
-    public void DialogLogKeepsEightWrappedEntries()
+    public void DialogLogKeepsMaxLogsWrappedEntries()
     {
         OwlLocalization.SetActiveLanguage("ru");
+        ((DialogsLayer)Root.Layers[2]).MaxLogs = 5;
         ((DialogsLayer)Root.Layers[2]).DialogLogPrefab.rectTransform.sizeDelta = new Vector2(140, 100);
         DialogsLayer.AppendDialogLog("lost");
         DialogsLayer.FlushDialogLog();
@@ -120,7 +121,7 @@ public class TextTests : MenuSceneTest
         }
         EngineLoop.Step();
         Assert.True(first == null);
-        Assert.Equal(Enumerable.Range(1, 8).Select(i => "<b>Лис:</b> да " + i),
+        Assert.Equal(Enumerable.Range(4, 5).Select(i => "<b>Лис:</b> да " + i),
             Enumerable.Range(0, log.childCount).Select(i => log.GetChild(i).GetComponent<Text>().text));
         Assert.Empty(EngineLoop.Exceptions);
     }

@@ -35,7 +35,7 @@ public class TutorialTests : MenuSceneTest
         return menu;
     }
 
-    /// <summary>J17: pages advance on click, the last click reaches the target, the next phase chains, the continue action runs once the menu closes; the arrows pulse and move.</summary>
+    /// <summary>J17: pages advance on click, the last click reaches the target, the next phase chains, the continue action runs once when the slid-open menu has closed; the arrows pulse and move, each with its own period.</summary>
     [Fact]
     public void TutorialPhasesLeadThroughTheMenu()
     {
@@ -45,7 +45,10 @@ public class TutorialTests : MenuSceneTest
         var tip = Make<TutorialTooltipController>("Tip", first.transform);
         tip.ArrowActive = Make<Image>("Active", tip.transform);
         tip.ArrowPassive = Make<Image>("Passive", tip.transform);
-        tip.ArrowShiftSize = 40f;
+        tip.ArrowGlowPeriod = 2f;
+        tip.ArrowMovePeriod = 4f;
+        tip.IsVertical = true;
+        tip.ArrowShiftSize = 60f;
         var menu = OpenMenu();
         menu.EnableSaves(true);
         var continued = 0;
@@ -55,12 +58,12 @@ public class TutorialTests : MenuSceneTest
         Assert.Equal("Здесь можно сохранить игру.", overlay.TutorialText.text);
         EngineLoop.Step();
         var arrow = overlay.GetComponentInChildren<TutorialTooltipController>();
-        EngineLoop.Run(0.5f);
-        Assert.Equal(1f, arrow.ArrowPassive.color.a, 2);
-        Assert.Equal(20f, ((RectTransform)arrow.ArrowActive.transform).anchoredPosition.x, 0);
         EngineLoop.Run(1f);
+        Assert.Equal(1f, arrow.ArrowPassive.color.a, 2);
+        Assert.Equal(21.2f, ((RectTransform)arrow.ArrowActive.transform).anchoredPosition.y, 1);
+        EngineLoop.Run(2f);
         Assert.Equal(0f, arrow.ArrowPassive.color.a, 2);
-        Assert.Equal(-20f, ((RectTransform)arrow.ArrowActive.transform).anchoredPosition.x, 0);
+        Assert.Equal(21.2f, ((RectTransform)arrow.ArrowActive.transform).anchoredPosition.y, 1);
 
         overlay.OnPointerClick(At(300, 0));
         Assert.Equal("Здесь ваша библиотека.", overlay.TutorialText.text);
@@ -75,9 +78,12 @@ public class TutorialTests : MenuSceneTest
         var next = menu.TutorialPlace.GetChild(0).GetComponent<TutorialOverlay>();
         Assert.Equal("Здесь ваши достижения.", next.TutorialText.text);
 
+        menu.Header.Open();
+        EngineLoop.Run(1.1f);
+        Assert.Equal(State.Opened, menu.State);
         next.OnPointerClick(At(-300, 0));
         Assert.Equal(0, continued);
-        Assert.True(EngineLoop.RunUntil(() => next == null, 60));
+        Assert.True(EngineLoop.RunUntil(() => next == null, 120));
         Assert.Equal(State.Closed, menu.State);
         Assert.Equal(1, continued);
         Assert.Empty(EngineLoop.Exceptions);

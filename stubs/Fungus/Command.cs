@@ -13,14 +13,7 @@ namespace Fungus
     {
         public CommandInfoAttribute(string category, string commandName, string helpText)
         {
-            Category = category;
-            CommandName = commandName;
-            HelpText = helpText;
         }
-
-        public string Category { get; private set; }
-        public string CommandName { get; private set; }
-        public string HelpText { get; private set; }
     }
 
     /// <summary>

@@ -13,14 +13,7 @@ namespace Fungus
     {
         public EventHandlerInfoAttribute(string category, string eventHandlerName, string helpText)
         {
-            Category = category;
-            EventHandlerName = eventHandlerName;
-            HelpText = helpText;
         }
-
-        public string Category { get; private set; }
-        public string EventHandlerName { get; private set; }
-        public string HelpText { get; private set; }
     }
 
     /// <summary>

@@ -11,7 +11,6 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public int sortingOrder { get; set; }
         public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
@@ -199,11 +198,6 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-    }
-
-    public class Canvas : Behaviour
-    {
-        public int sortingOrder { get; set; }
     }
 
     public enum VerticalWrapMode { Truncate, Overflow }

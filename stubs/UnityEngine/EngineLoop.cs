@@ -27,7 +27,7 @@ namespace UnityEngine
         /// <summary>Exceptions that the lifecycle messages and coroutines threw; the engine logs and goes on.</summary>
         public static readonly List<Exception> Exceptions = new List<Exception>();
 
-        /// <summary>Empties the scene and the engine's own state; the clock starts again.</summary>
+        /// <summary>Empties the scene and the engine's own state; the clock starts again in the named scene of the build.</summary>
         public static void Reset(string sceneName = "Start")
         {
             foreach (var go in Objects)
@@ -43,6 +43,7 @@ namespace UnityEngine
             SceneBuilders.Clear();
             BuildScenes.Clear();
             BuildScenes.Add("MainScene");
+            BuildScenes.Add(sceneName);
             Time.Reset();
             Input.Reset();
             Resources.Reset();
@@ -386,17 +387,5 @@ namespace UnityEngine
         readonly Func<bool> _predicate;
         public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting { get { return _predicate(); } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-    public sealed class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public WaitForSecondsRealtime(float seconds) { _until = Time.realtimeSinceStartup + seconds; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
     }
 }

@@ -33,15 +33,13 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledDeltaTime = unscaledTime = realtimeSinceStartup = 0;
+            time = deltaTime = realtimeSinceStartup = 0;
             frameCount = 0;
             timeScale = 1f;
         }
@@ -50,8 +48,6 @@ namespace UnityEngine
             frameCount++;
             deltaTime = dt * timeScale;
             time += deltaTime;
-            unscaledDeltaTime = dt;
-            unscaledTime += dt;
             realtimeSinceStartup += dt;
         }
     }
@@ -111,8 +107,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 2048;
         public static int height { get; set; } = 1152;
-        public static bool fullScreen { get; set; }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
     }
 
     public enum KeyCode { None, F1 = 282 }

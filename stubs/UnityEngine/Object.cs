@@ -81,7 +81,6 @@ namespace UnityEngine
         }
     }
 
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public sealed class GameObject : Object
     {
@@ -189,12 +188,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in _components.ToList())
-                EngineLoop.Send(c, method, value);
-        }
-
         public static GameObject Find(string name)
         {
             return EngineLoop.Objects.FirstOrDefault(o => o.name == name && o.activeInHierarchy);
@@ -215,7 +208,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string method, object value = null) { _gameObject.SendMessage(method, value); }
     }
 
     public class Behaviour : Component
@@ -244,7 +236,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutine(this, null, routine); }
         public void StopAllCoroutines() { EngineLoop.StopCoroutine(this, null, null); }
         public void Invoke(string method, float time) { StartCoroutine(EngineLoop.InvokeLater(this, method, time)); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class ScriptableObject : Object

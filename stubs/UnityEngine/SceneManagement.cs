@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's scene management (UnityEngine.SceneManagement): scenes are names
-// only; loading one replaces the old scene's objects by what EngineLoop.SceneBuilders puts there.
+// only; loading one replaces the old scene's objects by what EngineLoop.SceneBuilders puts there. A
+// scene that is neither in EngineLoop.BuildScenes nor in a loaded asset bundle is refused.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -43,9 +44,14 @@ namespace UnityEngine.SceneManagement
 
         /// <summary>The load happens at the start of the next frame, as in the engine.</summary>
         public static void LoadScene(string name) { LoadSceneAsync(name); }
-        public static void LoadScene(int index) { LoadScene(EngineLoop.BuildScenes.ElementAt(index)); }
+        /// <summary>A scene that cannot be loaded logs an error, loads nothing and gives null.</summary>
         public static AsyncOperation LoadSceneAsync(string name)
         {
+            if (!Application.CanStreamedLevelBeLoaded(name))
+            {
+                Debug.LogError("Scene '" + name + "' is neither in the build nor in a loaded asset bundle.");
+                return null;
+            }
             var op = new AsyncOperation();
             _pending.Add(new KeyValuePair<string, AsyncOperation>(name, op));
             return op;

@@ -97,8 +97,6 @@ namespace UnityEngine
         public void Rotate(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle, axis); }
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-        public void Translate(Vector3 v) { localPosition += v; }
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
     }
 
     /// <summary>
