@@ -79,6 +79,7 @@ public class MainMenuTests : SceneTest
         EngineLoop.BuildScenes.Add("Day04");
         UnityEngine.SceneManagement.SceneManager.LoadScene("Day04");
         EngineLoop.Step();
+        SaveLoadManager.RegisterObjects();
         SaveLoadManager.SaveToSlot("M3", "new");
         LayersManager.Push<MainMenuLayer>();
         menu.OnContinue();
