@@ -16,7 +16,12 @@ static class Kit
         return SceneTest.Make<T>(null, parent == null ? null : parent.transform);
     }
 
-    public static GameObject Go(Component parent) { return Add<RectTransform>(parent).gameObject; }
+    public static GameObject Go(Component parent, bool active = true)
+    {
+        var go = Add<RectTransform>(parent).gameObject;
+        go.SetActive(active);
+        return go;
+    }
 
     public static LayersRoot Root()
     {
@@ -24,8 +29,7 @@ static class Kit
         go.SetActive(false);
         var root = go.AddComponent<LayersRoot>();
         root.Borders = Go(root);
-        var p = Go(root).transform;
-        p.gameObject.SetActive(false);
+        var p = Go(root, false).transform;
 
         var ach = Add<AchievementsPanel>(p);
         var scroll = Add<ScrollRect>(ach);
@@ -86,10 +90,8 @@ static class Kit
         ing.Header.Overlay = Add<Image>(ing.Header);
         ing.Header.AllowedTopLayers = new LayerBase[] { exit, popup, book, msg };
         ing.Header.OnCloseHandler = new UnityEvent();
-        ing.SettingsPanel = Go(t); ing.ItemsPanel = Go(t); ing.AchievementsPanel = Go(t); ing.SavesPanel = Go(t);
         // A closed menu holds its panel containers closed.
-        foreach (var panel in new[] { ing.SettingsPanel, ing.ItemsPanel, ing.AchievementsPanel, ing.SavesPanel })
-            panel.SetActive(false);
+        ing.SettingsPanel = Go(t, false); ing.ItemsPanel = Go(t, false); ing.AchievementsPanel = Go(t, false); ing.SavesPanel = Go(t, false);
         ing.DebugPanel = Go(t);
         ing.TutorialPlace = Add<RectTransform>(t);
         ing.IconDialog = IconPanel(t);
