@@ -57,7 +57,8 @@ public class FrameAnimation : MonoBehaviour
             {
                 _step = -_step;
             }
-            _frame += _step;
+            // A single frame stays at 0.
+            _frame = Mathf.Clamp(_frame + _step, 0, Frames.Length - 1);
         }
         else
         {

@@ -83,7 +83,7 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 		if (_instance == null) {
 			return;
 		}
-		if (layer == null) {
+		if ((object)layer == null) {
 			return;
 		}
 		Instance.ParallaxLayers.Remove (layer);
@@ -114,7 +114,7 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 			_parallaxPositionOffset.z = 0f;
 
 			foreach (ParallaxLayer _layer in ParallaxLayers) {
-				if (!_layer.gameObject.activeInHierarchy)
+				if (_layer == null || !_layer.gameObject.activeInHierarchy)
 					continue;
 				Vector3 _positionOffset = Vector3.Scale (_parallaxPositionOffset, _layer.ParallaxScale * ImplicitSettings.Instance.Parallax.Power) / 2f;
 				if (_layer == null || !_layer.gameObject.activeInHierarchy) {
@@ -137,7 +137,8 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 	public static void ResetParallax ()
 	{
 		foreach (ParallaxLayer _layer in Instance.ParallaxLayers) {
-			_layer.transform.position = _layer.StartPosition;
+			if (_layer != null)
+				_layer.transform.position = _layer.StartPosition;
 		}
 	}
 }

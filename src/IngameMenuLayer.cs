@@ -90,8 +90,7 @@ public class IngameMenuLayer : LayerBase
 
         _achievementsPanel = AchievementsPanel.GetComponentInChildren<AchievementsPanel>(true);
 
-        // These subscriptions are made on static events and are never removed in this class, so
-        // each instantiation adds one more handler.
+        // These subscriptions on static events are removed in OnDestroy.
         AchievementsManager.AchievementReceived += AchievementsManager_AchievementReceived;
         ItemsManager.ItemAdded += ItemManager_ItemAdded;
 
@@ -99,6 +98,12 @@ public class IngameMenuLayer : LayerBase
 
         // Assigned through the property so that CloseButton.enabled is set to false.
         State = IMLState.Closed;
+    }
+
+    private void OnDestroy()
+    {
+        AchievementsManager.AchievementReceived -= AchievementsManager_AchievementReceived;
+        ItemsManager.ItemAdded -= ItemManager_ItemAdded;
     }
 
     /// <summary>

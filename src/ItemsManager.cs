@@ -74,6 +74,8 @@ public class ItemsManager : BaseManager<ItemsManager>
 
             if(ItemAdded != null && silent == false)
                 ItemAdded(id, continueAction);
+            else
+                continueAction();
         }
         else
         {

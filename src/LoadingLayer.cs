@@ -124,10 +124,13 @@ public class LoadingLayer : LayerBase
             if (scene != "MainScene")
                 LayersManager.Push<DialogsLayer>();
 
-            // This branch tests applyLoadedState but invokes beginLoadedScene, so passing the
-            // first without the second throws here.
+            // A loaded state is begun by the caller's action, when one is given, and not by the
+            // scene's SceneLoaded handlers.
             if (applyLoadedState != null)
-                beginLoadedScene();
+            {
+                if (beginLoadedScene != null)
+                    beginLoadedScene();
+            }
             else
             {
                 var sceneLoadedScripts = FindObjectsOfType<SceneLoaded>();

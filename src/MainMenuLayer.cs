@@ -98,7 +98,7 @@ public class MainMenuLayer : LayerBase
             Vector2 size = new Vector2(maxX - minX, maxY - minY);
             float scale = size.y / 1152;
             ScalerRoot.localScale = Vector3.one * scale;
-            float addWidth = (size.x / scale - Math.Max(size.x, 2048)) / 2;
+            float addWidth = (size.x / scale - Math.Max(size.x / scale, 2048)) / 2;
             ScalerRoot.offsetMin = new Vector2(-addWidth, -576);
             ScalerRoot.offsetMax = new Vector2(addWidth, 576);
         }

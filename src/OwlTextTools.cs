@@ -96,7 +96,8 @@ public static class OwlTextTools {
     var tgSet = textField.GetGenerationSettings(textField.rectTransform.rect.size);
 
     _tg.Populate(text, tgSet);
-    var linesInRestrictedBounds = _tg.lineCount;
+    // A rect lower than one line still shows one line a page.
+    var linesInRestrictedBounds = Math.Max(1, _tg.lineCount);
     tgSet.verticalOverflow = VerticalWrapMode.Overflow;
 
 
@@ -279,6 +280,9 @@ public static class OwlTextTools {
             }
 
         }
+
+        if (word)
+            li.Words.Add(new LineInfo.WordInfo(text.Substring(start), start, text.Length - 1));
 
         return li;
     }

@@ -31,8 +31,8 @@ public struct NamePostData
         {
             sb.AppendLine(raw[i]);
         }
-        // Trims the end of the last line break added by AppendLine.
-        sb.Remove(sb.Length - 1, 1);
+        // Trims the last line break added by AppendLine.
+        sb.Remove(sb.Length - Environment.NewLine.Length, Environment.NewLine.Length);
 
         return new NamePostData() { name = raw[0], post = sb.ToString() };
     }

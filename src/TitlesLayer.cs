@@ -202,10 +202,11 @@ public class TitlesLayer : LayerBase
 
     public void RemoveTitlesView()
     {
-        foreach (Transform child in Content)
+        foreach (Transform child in Content.Cast<Transform>().ToList())
         {
-            if (!child.gameObject.activeSelf)
-                continue;
+            // Every old view leaves Content at once, so the new views take indices from 0 while
+            // Destroy waits for the end of the frame.
+            child.SetParent(null, false);
 
             // Destroy is not allowed outside play mode, so edit mode needs DestroyImmediate.
             if (Application.isPlaying)

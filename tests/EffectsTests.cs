@@ -153,6 +153,13 @@ public class EffectsTests : SceneTest
         mask.SetState(false);
         EngineLoop.Step();
         Assert.Equal(0f, mask.AlphaMaster);
+        var eyes = mask.EyesEffect;
+        eyes.gameObject.SetActive(true);
+        eyes.Show(new EffectOption { Alpha = 1f, FadeDuration = 1f }, null);
+        EngineLoop.Run(0.5f);
+        eyes.Show(new EffectOption { Alpha = 1f, FadeDuration = 1f }, null);
+        EngineLoop.Run(0.6f);
+        Assert.InRange(eyes.AlphaMaster, 0.4f, 0.8f);
         Assert.Empty(EngineLoop.Exceptions);
     }
 
@@ -201,6 +208,7 @@ public class EffectsTests : SceneTest
         var command = block.gameObject.AddComponent<ShowAnimatedEffect>();
         command.CurrentEffect = fx;
         command.WaitUntilFinished = true;
+        command.Speed = 0.5f;
         block.CommandList.Add(command);
         Assert.True(block.Execute());
         Assert.Same(loc, fxGo.transform.parent);
@@ -208,7 +216,7 @@ public class EffectsTests : SceneTest
         EngineLoop.Run(0.7f);
         Assert.Equal(1f, fx.AlphaMaster);
         Assert.Equal(ExecutionState.Executing, block.State);
-        EngineLoop.Run(0.55f);
+        EngineLoop.Run(1.55f);
         Assert.InRange(fx.AlphaMaster, 0.1f, 0.9f);
         Assert.Equal(ExecutionState.Executing, block.State);
         EngineLoop.Run(0.5f);

@@ -83,6 +83,8 @@ public class GlyphTests : SceneTest
         var c = Canvas();
         var complete = Handler<MiniGameComplete>(c);
         var mistake = Handler<MiniGameMistake>(c);
+        Stroke(176, 40, 80, 128);
+        Assert.Empty(EngineLoop.Exceptions);
         Assert.Equal(new[] { "fehu", "kenaz" }, c.Glyphs.Keys.OrderBy(k => k));
         Assert.Equal(3, c.Glyphs["fehu"].Figures);
 

@@ -123,6 +123,11 @@ public class IngameMenuTests : SceneTest
         Assert.Contains(Debug.Lines, l => l.Contains("reset all stats and achievements"));
         menu.CheckTutorials();
         Assert.False(menu.SettingsToggle.interactable);
+        LayersManager.DestroyLayer(menu);
+        EngineLoop.Step();
+        var continued = 0;
+        AchievementsManager.Instance.Unlock(() => continued++, "ach_1");
+        Assert.Equal(1, continued);
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -184,6 +184,12 @@ public class LayersTests : SceneTest
         loading.Instantiate("MainScene");
         Assert.True(Kit.Loaded("MainScene"));
         Assert.Equal(2f, VariablesManager.Instance.GetValue("loaded"));
+        var applied = 0;
+        loading.Instantiate("MainScene", () => applied++);
+        Assert.True(Kit.Loaded("MainScene"));
+        Assert.True(EngineLoop.RunUntil(() => camera.FadeAlpha == 0f, 100));
+        Assert.Equal(1, applied);
+        Assert.Equal(2f, VariablesManager.Instance.GetValue("loaded"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -22,6 +22,10 @@ public class MainMenuTests : SceneTest
     public void MainMenuButtonsWork()
     {
         var menu = Menu();
+        menu.ScalerRoot = Make<RectTransform>("Scaler", menu.transform);
+        ((RectTransform)menu.transform).sizeDelta = new Vector2(1536, 576);
+        EngineLoop.Step();
+        Assert.Equal(new Vector2(0, 576), menu.ScalerRoot.offsetMax);
         Assert.False(!menu.StartButton.gameObject.activeSelf || menu.RestartButton.gameObject.activeSelf || menu.ContinueButton.interactable || menu.TestButton.activeSelf);
         Assert.Equal("v. 2.5", menu.Version.text);
         var ep = menu.Episodes;

@@ -123,6 +123,9 @@ public class MascotTests : SceneTest
 
         a.Show(Opt(m1, null, FacingDirection.None, 1), cb);
         Assert.Equal(1, calls);
+        var none = 0;
+        a.Show(new ShowMascotOptions(), () => none++);
+        Assert.Equal(1, none);
         Assert.Null(m1.CurrentLocation);
         Assert.Null(a.CurrentMascot);
 

@@ -63,7 +63,7 @@ public class ModelsTests : SceneTest
         ItemsManager.Instance.AddItem("item10", () => continued++);
         ItemsManager.Instance.AddItem("item2", () => continued++, true);
         Assert.Equal(new[] { "item10" }, added);
-        Assert.Equal(1, continued);
+        Assert.Equal(2, continued);
 
         EngineLoop.Reset();
         var holder = Go("Prefabs", null, false);

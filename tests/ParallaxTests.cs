@@ -81,7 +81,10 @@ public class ParallaxTests : SceneTest
         Assert.Equal(Vector3.zero, custom.transform.position);
         Assert.Equal(Vector3.zero, off.transform.position);
 
-        GraphicsManager.UnregisterAllParallaxObjects();
+        GraphicsManager.RegisterParallaxObject(off);
+        Object.Destroy(off.gameObject);
+        EngineLoop.Step();
+        Assert.True(System.Threading.Tasks.Task.Run(GraphicsManager.UnregisterAllParallaxObjects).Wait(5000));
         var moved = bg.transform.position;
         Input.acceleration = new Vector3(-0.3f, 0, 0);
         EngineLoop.Run(0.2f);

@@ -57,6 +57,9 @@ public class TextTests : MenuSceneTest
         Root.Layers = Root.Layers.Append(titles).ToArray();
 
         var layer = LayersManager.Push<TitlesLayer>();
+        LayersManager.Push<DialogsLayer>();
+        LayersManager.Pop<DialogsLayer>();
+        EngineLoop.Step();
         var views = Enumerable.Range(0, 3).Select(i => layer.Content.GetChild(i).gameObject).ToArray();
         Assert.Equal(3, layer.Content.childCount);
         Assert.Equal("The End" + Environment.NewLine + "Thank you for playing", views[0].GetComponentInChildren<Text>(true).text);
@@ -134,6 +137,8 @@ public class TextTests : MenuSceneTest
         var wide = Field(140, 100);
         Assert.Equal("Мы долго шли в лес \nи пели песни.", OwlTextTools.WrapInsert("Мы долго шли в лес и пели песни.", wide));
         Assert.Equal("Я шёл весь день. \nОн спал.", OwlTextTools.WrapInsert("Я шёл весь день. Он спал.", wide));
+        Assert.Equal("Мы долго шли в лес \nи пели", OwlTextTools.WrapInsert("Мы долго шли в лес и пели", wide));
+        Assert.Equal("Мы долго шли по лесу {wc}и пели песни.", OwlTextTools.WcInsert("Мы долго шли по лесу и пели песни.", Field(140, 5)));
         Assert.Equal("Мы долго шли по лесу {wc}и пели песни. Потом {wc}мы сели у костра {wc}и ели.",
             OwlTextTools.WcInsert("Мы долго шли по лесу и пели песни. Потом мы сели у костра и ели.", Field(140, 14)));
         Assert.Equal("Мы долго шли по лесу \nи пели песни.{wc}Потом мы сели \nу костра и ели.",

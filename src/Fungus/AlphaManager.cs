@@ -27,6 +27,7 @@ namespace Fungus {
       }
 
       StopHideRoutine();
+      StopShowRoutine();
 
       // Stopping a show early snaps alpha to maxAlpha, so an interrupted fade never leaves the
       // target half visible.

@@ -260,8 +260,8 @@ namespace Fungus
         {
             if (!CanDraw || !IngameMenuLayer.IsClickAllowed)
                 return;
-            // Once Ready is set, a drawing is started only when a glyph is assigned.
-            if (Ready && CurrentGlyph == null)
+            // A drawing is started only when a glyph is assigned.
+            if (CurrentGlyph == null)
             {
                 return;
             }
@@ -339,8 +339,7 @@ namespace Fungus
             }
 
             // When failure is allowed, a drawing that matches another glyph better than 0.8 counts
-            // as drawing the wrong rune: OnFailed, not just OnMistake. Aggregate throws if the
-            // current glyph is the only one loaded.
+            // as drawing the wrong rune: OnFailed, not just OnMistake.
             if (CanFail && !isOk)
             {
                 Dictionary<string, float> compareResults = new Dictionary<string, float>();
@@ -356,7 +355,7 @@ namespace Fungus
                     var comparison = glyph.Compare(_userGlyph);
                     compareResults.Add(name, comparison);
                 }
-                var max = compareResults.Aggregate((l, r) => l.Value > r.Value ? l : r);
+                var max = compareResults.Aggregate(new KeyValuePair<string, float>(null, 0f), (l, r) => l.Value > r.Value ? l : r);
                 if (max.Value > 0.8f)
                 {
                     isOk = true;

@@ -72,7 +72,10 @@ namespace Fungus
         /// </summary>
         public void Show(ShowMascotOptions options, Action callback)
         {
-            options.Mascot.ForceEndTasks();
+            if (options.Mascot != null)
+            {
+                options.Mascot.ForceEndTasks();
+            }
             
             if (CurrentMascot != null)
             {

@@ -45,7 +45,7 @@ namespace Fungus
 				{
 					Alpha = 1f,
 					FadeDuration = 0.5f,
-					Speed = 1f,
+					Speed = Speed,
 					WaitUntilFinished = WaitUntilFinished
 				};
 				// Continue is passed as the callback, so PlayEffect decides when the flow resumes.
