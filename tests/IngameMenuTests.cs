@@ -101,6 +101,7 @@ public class IngameMenuTests : SceneTest
     [Fact]
     public void TestAchievementsAndClearAll()
     {
+        ModelsTests.ClearEvent(typeof(AchievementsManager), "AchievementReceived");
         var menu = Menu();
         menu.TestAchievements();
         var ids = Enumerable.Range(1, 21).Select(i => "ach_" + i).ToArray();

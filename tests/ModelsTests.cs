@@ -8,7 +8,7 @@ using Xunit;
 
 public class ModelsTests : SceneTest
 {
-    static void ClearEvent(Type type, string name)
+    internal static void ClearEvent(Type type, string name)
     {
         type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
     }
