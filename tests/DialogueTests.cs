@@ -24,7 +24,7 @@ public class DialogueTests : SceneTest
         return manager;
     }
 
-    /// <summary>J18: dialogues stack, report and close; icon popups continue.</summary>
+    /// <summary>Dialogues stack, report and close; icon popups continue.</summary>
     [Fact]
     public void DialoguesStackReportAndIconPopupContinues()
     {

@@ -40,7 +40,7 @@ public class DlcTests : SceneTest
         return new[] { e.Coming, e.Buy.gameObject, e.Download.gameObject, e.ProgressBar.gameObject, e.Delete.gameObject, e.Check }.Select(g => g.activeSelf).ToArray();
     }
 
-    /// <summary>J11: the menu's episode widgets follow the Android strategy through buy, download with progress and delete.</summary>
+    /// <summary>The menu's episode widgets follow the Android strategy through buy, download with progress and delete.</summary>
     [Fact]
     public void MenuDownloadsBuysAndClearsChapters()
     {
@@ -96,7 +96,7 @@ public class DlcTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J11: a refused install or uninstall, a chapter's scene loaded only through its bundles, a shared bundle kept, a download stopped midway; Steam and PC answers.</summary>
+    /// <summary>A refused install or uninstall, a chapter's scene loaded only through its bundles, a shared bundle kept, a download stopped midway; Steam and PC answers.</summary>
     [Fact]
     public void DlcRulesSharedBundlesStoppedDownloadAndDesktopStrategies()
     {
@@ -157,7 +157,7 @@ public class DlcTests : SceneTest
         return unity;
     }
 
-    /// <summary>J12: a manifest made from the build and the movie data matches the shipped one and round-trips through JSON.</summary>
+    /// <summary>A manifest made from the build and the movie data matches the shipped one and round-trips through JSON.</summary>
     [Fact]
     public void ManifestCreatedFromBuildMatchesShippedAndRoundTrips()
     {
@@ -178,7 +178,7 @@ public class DlcTests : SceneTest
         Assert.Equal(new[] { "ep2/scenes", "common/art", "ep3/scenes", "ep3/art" }, again.GetBundlesFromEpisodes(2, 3).OrderBy(b => b.StartsWith("ep3")));
     }
 
-    /// <summary>J12: differences, repeated movie dependencies, unknown names and episode patterns.</summary>
+    /// <summary>Differences, repeated movie dependencies, unknown names and episode patterns.</summary>
     [Fact]
     public void ManifestDiffsDuplicatesAndUnknownNames()
     {
@@ -198,7 +198,7 @@ public class DlcTests : SceneTest
         Assert.Equal(new[] { 2, 0, 5, 0 }, new[] { "ep2/intro", "common/art", "x/ep5/y", "ep6/a" }.Select(BundlesManifest.MatchEpisode));
     }
 
-    /// <summary>J13: a downloaded movie plays from its bundle's file in the active language, then the callbacks run in order.</summary>
+    /// <summary>A downloaded movie plays from its bundle's file in the active language, then the callbacks run in order.</summary>
     [Fact]
     public void MobileVideoPlaysDownloadedMovieThenCallbacks()
     {
@@ -214,7 +214,7 @@ public class DlcTests : SceneTest
         Assert.Equal(new[] { "a1", "b" }, calls);
     }
 
-    /// <summary>J13: a language without its own file plays the first listed; an unknown movie throws before playing.</summary>
+    /// <summary>A language without its own file plays the first listed; an unknown movie throws before playing.</summary>
     [Fact]
     public void MobileVideoFallbackLanguageAndUnknownMovie()
     {

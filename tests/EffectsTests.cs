@@ -42,7 +42,7 @@ public class EffectsTests : SceneTest
 
     static JSONValue Saved(IHasState s) { return JSONValue.Parse(s.GetState().ToString()); }
 
-    /// <summary>J21: fog frames the camera view, the pendulum swings where set, the Valahar mask and its eyes fade in, and each restores its saved state.</summary>
+    /// <summary>Fog frames the camera view, the pendulum swings where set, the Valahar mask and its eyes fade in, and each restores its saved state.</summary>
     [Fact]
     public void FogPendulumAndMaskShowFollowTheCameraAndRestore()
     {
@@ -163,7 +163,7 @@ public class EffectsTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J21: the revolver pulls out and hides when its clip ends (a new show cancels that), and ShowAnimatedEffect plays its effect and holds the block until it fades out.</summary>
+    /// <summary>The revolver pulls out and hides when its clip ends (a new show cancels that), and ShowAnimatedEffect plays its effect and holds the block until it fades out.</summary>
     [Fact]
     public void RevolverAndAnimatedEffectPlayThroughTheirAnimators()
     {
@@ -231,7 +231,7 @@ public class EffectsTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J21: lightning, frame animation, swaying rotator, random mover, scroll, flow shader, gradient and property modifiers act frame by frame.</summary>
+    /// <summary>Lightning, frame animation, swaying rotator, random mover, scroll, flow shader, gradient and property modifiers act frame by frame.</summary>
     [Fact]
     public void FrameDrivenEffectsMoveFadeAndColor()
     {

@@ -76,7 +76,7 @@ public class GlyphTests : SceneTest
         EngineLoop.Step();
     }
 
-    /// <summary>J20: the example traces the rune, and the player's drawing close to it completes the mini-game.</summary>
+    /// <summary>The example traces the rune, and the player's drawing close to it completes the mini-game.</summary>
     [Fact]
     public void TracedRuneCompletesTheMiniGame()
     {
@@ -114,7 +114,7 @@ public class GlyphTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J20: a wrong drawing is a mistake, with CanFail a drawing of another rune fails, and Skip shows the rune and completes.</summary>
+    /// <summary>A wrong drawing is a mistake, with CanFail a drawing of another rune fails, and Skip shows the rune and completes.</summary>
     [Fact]
     public void WrongDrawingIsAMistakeAnotherRuneFailsAndSkipCompletes()
     {

@@ -27,7 +27,7 @@ public class IngameMenuTests : SceneTest
 
     static float X(Component c) { return ((RectTransform)c.transform).anchoredPosition.x; }
 
-    /// <summary>J7: header slides, tutorial-gated toggles, panels, Back closes the topmost.</summary>
+    /// <summary>Header slides, tutorial-gated toggles, panels, Back closes the topmost.</summary>
     [Fact]
     public void HeaderPanelsAndBackChain()
     {
@@ -97,7 +97,7 @@ public class IngameMenuTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J7: TestAchievements, FinishTutorial and ClearAll.</summary>
+    /// <summary>TestAchievements, FinishTutorial and ClearAll.</summary>
     [Fact]
     public void TestAchievementsAndClearAll()
     {
@@ -132,7 +132,7 @@ public class IngameMenuTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J7: drags, clicks while sliding, click allowers.</summary>
+    /// <summary>Drags, clicks while sliding, click allowers.</summary>
     [Fact]
     public void DragsAndClickAllowers()
     {

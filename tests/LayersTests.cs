@@ -145,7 +145,7 @@ static class Kit
 
 public class LayersTests : SceneTest
 {
-    /// <summary>J8: stack, hiding, borders; loading DLC and build scenes.</summary>
+    /// <summary>Stack, hiding, borders; loading DLC and build scenes.</summary>
     [Fact]
     public void LayersStackAndLoadingLayerLoadsScenes()
     {
@@ -193,7 +193,7 @@ public class LayersTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J8: game over, ending, exit, language and message buttons.</summary>
+    /// <summary>Game over, ending, exit, language and message buttons.</summary>
     [Fact]
     public void LayerButtonsAct()
     {
@@ -260,7 +260,7 @@ public class LayersTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J8: made once, no doubles, harmless pops, a second root goes.</summary>
+    /// <summary>Made once, no doubles, harmless pops, a second root goes.</summary>
     [Fact]
     public void StackRules()
     {

@@ -17,7 +17,7 @@ public class MainMenuTests : SceneTest
         return menu;
     }
 
-    /// <summary>J6: menu state, panels, quit confirm, chapter 1 install, new game.</summary>
+    /// <summary>Menu state, panels, quit confirm, chapter 1 install, new game.</summary>
     [Fact]
     public void MainMenuButtonsWork()
     {
@@ -66,7 +66,7 @@ public class MainMenuTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J6: Restart/Continue load the last save; a missing chapter shows the message.</summary>
+    /// <summary>Restart/Continue load the last save; a missing chapter shows the message.</summary>
     [Fact]
     public void ContinueLoadsLastSaveOrExplains()
     {

@@ -38,7 +38,7 @@ public class MascotTests : SceneTest
 
     static float Alpha(MascotPose p) { return p.GetComponent<SpriteRenderer>().color.a; }
 
-    /// <summary>J19: a mascot fades in, moves, teleports with a new flipped pose, and its saved state brings it back.</summary>
+    /// <summary>A mascot fades in, moves, teleports with a new flipped pose, and its saved state brings it back.</summary>
     [Fact]
     public void MascotFadesMovesTeleportsAndRestores()
     {
@@ -109,7 +109,7 @@ public class MascotTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J19: no pose does nothing, a new show cuts a fade short, an unchanged show does nothing, a newcomer fades the occupant out, a hide waits for its longer move, a hidden state restores nothing.</summary>
+    /// <summary>No pose does nothing, a new show cuts a fade short, an unchanged show does nothing, a newcomer fades the occupant out, a hide waits for its longer move, a hidden state restores nothing.</summary>
     [Fact]
     public void MascotShowAndHideRules()
     {

@@ -51,7 +51,7 @@ public class ModelsTests : SceneTest
         return root;
     }
 
-    /// <summary>J4: owned flags persist, ItemAdded fires (not silent), the panel draws owned items, a click opens the book.</summary>
+    /// <summary>Owned flags persist, ItemAdded fires (not silent), the panel draws owned items, a click opens the book.</summary>
     [Fact]
     public void ItemsPersistDrawAndSlotOpensBook()
     {
@@ -95,7 +95,7 @@ public class ModelsTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J5: unlock persists and the in-game menu's IconDialog shows it; the panel draws locked and unlocked slots; a click fills the popup.</summary>
+    /// <summary>Unlock persists and the in-game menu's IconDialog shows it; the panel draws locked and unlocked slots; a click fills the popup.</summary>
     [Fact]
     public void AchievementUnlockShowsInMenuPanelAndPopup()
     {
@@ -137,7 +137,7 @@ public class ModelsTests : SceneTest
         Assert.False(AchievementsManager.Instance.IsReceived("ach_3"));
     }
 
-    /// <summary>J4, J5: an owned item added again, a removal, and unlocks made again, without listeners, and locked.</summary>
+    /// <summary>An owned item added again, a removal, and unlocks made again, without listeners, and locked.</summary>
     [Fact]
     public void RepeatedAddsUnlocksAndLocks()
     {
@@ -173,14 +173,14 @@ public class ModelsTests : SceneTest
         Assert.Equal(21, achs.GetModels(false).Count());
     }
 
-    /// <summary>J24: models come in natural order ("item2" before "item10").</summary>
+    /// <summary>Models come in natural order ("item2" before "item10").</summary>
     [Fact]
     public void ModelsInNaturalOrder()
     {
         Assert.Equal(new[] { "item1", "item2", "item10" }, ItemsManager.Instance.GetModels(false).Select(i => i.ID));
     }
 
-    /// <summary>J24: digit runs against text runs, leading zeros, prefixes, ties, and a digit run past int.</summary>
+    /// <summary>Digit runs against text runs, leading zeros, prefixes, ties, and a digit run past int.</summary>
     [Fact]
     public void NaturalSortRules()
     {

@@ -17,7 +17,7 @@ public class OldSavesTests : SceneTest
             "xmlns:i=\"http://www.w3.org/2001/XMLSchema-instance\">" + items + "</Dictionary>");
     }
 
-    /// <summary>J10: slot names, times, locations, episode, script index, flags and counters read from all_prefs.pref.</summary>
+    /// <summary>Slot names, times, locations, episode, script index, flags and counters read from all_prefs.pref.</summary>
     [Fact]
     public void ReadsOldSlots()
     {
@@ -39,7 +39,7 @@ public class OldSavesTests : SceneTest
         Assert.Equal(new[] { "a=3", "b=-1" }, data.Counters.Select(c => c.name + "=" + c.value));
     }
 
-    /// <summary>J10: an exit slot alone is no old save; empty slots, bad counters, Clear and a damaged file.</summary>
+    /// <summary>An exit slot alone is no old save; empty slots, bad counters, Clear and a damaged file.</summary>
     [Fact]
     public void OldSavesEdgeCases()
     {

@@ -12,7 +12,7 @@ public class ParallaxTests : SceneTest
         return layer;
     }
 
-    /// <summary>J22: layers shift with the tilt while parallax is on, F1 resets them; the view size follows screen and setting.</summary>
+    /// <summary>Layers shift with the tilt while parallax is on, F1 resets them; the view size follows screen and setting.</summary>
     [Fact]
     public void LayersShiftWithTiltAndViewFollowsScreen()
     {
@@ -57,7 +57,7 @@ public class ParallaxTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J22: a playing movie stops parallax; only enabled, registered layers move, Custom uses its own sensitivity.</summary>
+    /// <summary>A playing movie stops parallax; only enabled, registered layers move, Custom uses its own sensitivity.</summary>
     [Fact]
     public void OnlyRegisteredLayersMoveWhileNoMovie()
     {

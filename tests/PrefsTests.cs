@@ -7,7 +7,7 @@ using Xunit;
 
 public class PrefsTests : SceneTest
 {
-    /// <summary>J2: defaults written on first use, values kept in PlayerPrefs, events only on a real change.</summary>
+    /// <summary>Defaults written on first use, values kept in PlayerPrefs, events only on a real change.</summary>
     [Fact]
     public void GameSettingsDefaultsPersistAndChangeEvents()
     {
@@ -66,7 +66,7 @@ public class PrefsTests : SceneTest
         Assert.Equal("en", GameSettings.Language);
     }
 
-    /// <summary>J3: values round-trip through the XML file and PlayerPrefs; DeleteAll leaves a .bak; a damaged file keeps the map.</summary>
+    /// <summary>Values round-trip through the XML file and PlayerPrefs; DeleteAll leaves a .bak; a damaged file keeps the map.</summary>
     [Fact]
     public void FilePrefsRoundTripBackupAndDamagedFile()
     {
@@ -114,7 +114,7 @@ public class PrefsTests : SceneTest
         Assert.False(player.HasKey("n"));
     }
 
-    /// <summary>J3: which sets report a change, wrong-type reads, missing times, and an empty file against a damaged one.</summary>
+    /// <summary>Which sets report a change, wrong-type reads, missing times, and an empty file against a damaged one.</summary>
     [Fact]
     public void PrefsChangeReportsAndReadRules()
     {

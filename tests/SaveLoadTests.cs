@@ -175,7 +175,7 @@ public class SaveLoadTests : MenuSceneTest
         SaveLoadManager.RegisterObjects();
     }
 
-    /// <summary>J9: a manual slot asks a name and saves scene, variables and states as they are; its click loads them back.</summary>
+    /// <summary>A manual slot asks a name and saves scene, variables and states as they are; its click loads them back.</summary>
     [Fact]
     public void ManualSlotSavesAndLoadRestoresScene()
     {
@@ -241,7 +241,7 @@ public class SaveLoadTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J9: slots filed by type, saving gated by type and lock, a slot of an unavailable episode shows the message.</summary>
+    /// <summary>Slots filed by type, saving gated by type and lock, a slot of an unavailable episode shows the message.</summary>
     [Fact]
     public void SlotRulesAndUnavailableEpisode()
     {
@@ -278,7 +278,7 @@ public class SaveLoadTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J9: same paths get "#2", a saved object missing from the loaded scene is skipped, no view saves "none".</summary>
+    /// <summary>Same paths get "#2", a saved object missing from the loaded scene is skipped, no view saves "none".</summary>
     [Fact]
     public void SameNamesAndMissingObjects()
     {

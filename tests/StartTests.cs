@@ -5,7 +5,7 @@ using Xunit;
 
 public class StartTests : SceneTest
 {
-    /// <summary>J1: the loading screen fades through the camera manager and loads MainScene.</summary>
+    /// <summary>The loading screen fades through the camera manager and loads MainScene.</summary>
     [Fact]
     public void StarterFadesLoadsMainSceneAndGoes()
     {

@@ -38,7 +38,7 @@ public class StoryTests : SceneTest
         return handler;
     }
 
-    /// <summary>J23: a callback runs its block: the expression is stored, lists switch, the exit confirm is pushed and holds the block.</summary>
+    /// <summary>A callback runs its block: the expression is stored, lists switch, the exit confirm is pushed and holds the block.</summary>
     [Fact]
     public void CallbackRunsStoryCommandsInTurn()
     {
@@ -79,7 +79,7 @@ public class StoryTests : SceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J23: callback, scene and mini-game handlers run their blocks only for their own source and event.</summary>
+    /// <summary>Callback, scene and mini-game handlers run their blocks only for their own source and event.</summary>
     [Fact]
     public void HandlersRunOnlyForTheirOwnSource()
     {
@@ -113,7 +113,7 @@ public class StoryTests : SceneTest
         Assert.Equal(1f, Var("loaded"));
     }
 
-    /// <summary>J23: an empty name is skipped yet the block goes on; the expression reads the variable it sets; a malformed one fails.</summary>
+    /// <summary>An empty name is skipped yet the block goes on; the expression reads the variable it sets; a malformed one fails.</summary>
     [Fact]
     public void ExpressionRules()
     {
@@ -126,7 +126,7 @@ public class StoryTests : SceneTest
         Assert.IsType<FormatException>(Assert.Single(EngineLoop.Exceptions));
     }
 
-    /// <summary>J23: an overlay click reaches its part unless a hovered UI locker blocks it; a missed click blinks the arrows.</summary>
+    /// <summary>An overlay click reaches its part unless a hovered UI locker blocks it; a missed click blinks the arrows.</summary>
     [Fact]
     public void OverlayClickReachesPartOrBlinksArrows()
     {

@@ -31,7 +31,7 @@ public class TextTests : MenuSceneTest
         return text;
     }
 
-    /// <summary>J14: credits read for the active language, one view per entry, each shown for its delay, a click moves on, the end loads MainScene.</summary>
+    /// <summary>Credits read for the active language, one view per entry, each shown for its delay, a click moves on, the end loads MainScene.</summary>
     [Fact]
     public void CreditsShowEachTitleThenLoadMainScene()
     {
@@ -90,7 +90,7 @@ public class TextTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J15: log entries build from the static calls, flush wrapped, at most MaxLogs kept.</summary>
+    /// <summary>Log entries build from the static calls, flush wrapped, at most MaxLogs kept.</summary>
     [Fact]
     public void DialogLogKeepsMaxLogsWrappedEntries()
     {
@@ -129,7 +129,7 @@ public class TextTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J15: the active language's conjunctions and short sentence starts move down; {wc} pages by the rect height.</summary>
+    /// <summary>The active language's conjunctions and short sentence starts move down; {wc} pages by the rect height.</summary>
     [Fact]
     public void WrapFollowsGrammarAndPages()
     {
@@ -150,7 +150,7 @@ public class TextTests : MenuSceneTest
             OwlTextTools.WrapInsert("We walked in the dark wood and sang. Then we sat by a fire.", Field(140, 28)));
     }
 
-    /// <summary>J16: texts by key for the active language; images and sprites switch through a CSV fed to Fungus Localization.</summary>
+    /// <summary>Texts by key for the active language; images and sprites switch through a CSV fed to Fungus Localization.</summary>
     [Fact]
     public void LocalizationSwitchesTextsImagesAndSprites()
     {

@@ -35,7 +35,7 @@ public class TutorialTests : MenuSceneTest
         return menu;
     }
 
-    /// <summary>J17: pages advance on click, the last click reaches the target, the next phase chains, the continue action runs once when the slid-open menu has closed; the arrows pulse and move, each with its own period.</summary>
+    /// <summary>Pages advance on click, the last click reaches the target, the next phase chains, the continue action runs once when the slid-open menu has closed; the arrows pulse and move, each with its own period.</summary>
     [Fact]
     public void TutorialPhasesLeadThroughTheMenu()
     {
@@ -89,7 +89,7 @@ public class TutorialTests : MenuSceneTest
         Assert.Empty(EngineLoop.Exceptions);
     }
 
-    /// <summary>J17: completion flags persist and open the toggles; the arrow forwards without a raycast; a path to nothing targets the overlay itself.</summary>
+    /// <summary>Completion flags persist and open the toggles; the arrow forwards without a raycast; a path to nothing targets the overlay itself.</summary>
     [Fact]
     public void CompletionFlagsArrowAndUnknownPath()
     {
