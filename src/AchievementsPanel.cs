@@ -17,7 +17,7 @@ public class AchievementsPanel : ScrollRectPanel
     /// </summary>
     protected void OnEnable()
     {
-        DrawSlots(BaseManager<AchievementsManager>.Instance.GetModels(false).ToArray());
+        DrawSlots(AchievementsManager.Instance.GetModels(false).ToArray());
         IconDialogue.SetActive(false);
     }
 
@@ -34,7 +34,7 @@ public class AchievementsPanel : ScrollRectPanel
             var slotObj = Instantiate(SlotPrefab).GetComponent<AchievementSlot>();
             // Activated because the prefab may be kept inactive inside the content as a template.
             slotObj.gameObject.SetActive(true);
-            slotObj.Set(achs[i], BaseManager<AchievementsManager>.Instance.IsReceived(achs[i].ID));
+            slotObj.Set(achs[i], AchievementsManager.Instance.IsReceived(achs[i].ID));
             // False keeps the prefab's local layout values instead of preserving world position.
             slotObj.transform.SetParent(_content, false);
             slotObj.Clicked += NewSlot_Clicked;

@@ -19,7 +19,7 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 
 	void Update ()
 	{
-		if (BaseManager<VideoManager>.Instance.IsPlaying) {
+		if (VideoManager.Instance.IsPlaying) {
 			return;
 		}
 		UpdateParallax ();

@@ -11,7 +11,7 @@ public class InventoryPanel : ScrollRectPanel
     /// </summary>
     protected void OnEnable()
     {
-        DrawSlots(BaseManager<ItemsManager>.Instance.GetModels(true).ToArray());
+        DrawSlots(ItemsManager.Instance.GetModels(true).ToArray());
     }
 
     /// <summary>

@@ -25,7 +25,7 @@ public class UIDialogueBase<T> : MonoBehaviour, IUIDialogue where T : UIDialogue
             return null;
         UIDialogueBase<T> inst = Instantiate(this);
         inst.prefab = this;
-        BaseManager<DialogueManager>.Instance.PushDialogue(inst);
+        DialogueManager.Instance.PushDialogue(inst);
         return inst as T;
     }
 

@@ -17,7 +17,7 @@ public class ParallaxTests : SceneTest
     public void LayersShiftWithTiltAndViewFollowsScreen()
     {
         GameSettings.Parallax = true;
-        BaseManager<VideoManager>.Instance.IsPlaying = false;
+        VideoManager.Instance.IsPlaying = false;
         Screen.width = 2048; Screen.height = 1152;
         var layer = Layer(new Vector3(1, 2, 0));
         var view = Make<OwlView>();
@@ -71,11 +71,11 @@ public class ParallaxTests : SceneTest
         Assert.Equal("Error: Parallax already registered!", Debug.Lines[Debug.Lines.Count - 1]);
         Assert.Equal(2, GraphicsManager.Instance.ParallaxLayers.Count);
 
-        BaseManager<VideoManager>.Instance.IsPlaying = true;
+        VideoManager.Instance.IsPlaying = true;
         Input.acceleration = new Vector3(0.1f, 0, 0);
         EngineLoop.Run(0.2f);
         Assert.Equal(Vector3.zero, bg.transform.position);
-        BaseManager<VideoManager>.Instance.IsPlaying = false;
+        VideoManager.Instance.IsPlaying = false;
         EngineLoop.Run(0.2f);
         Assert.True(bg.transform.position.x < -0.01f);
         Assert.Equal(Vector3.zero, custom.transform.position);

@@ -16,7 +16,7 @@ public class StoryTests : SceneTest
 
     static float Var(string name)
     {
-        return BaseManager<VariablesManager>.Instance.GetValue(name);
+        return VariablesManager.Instance.GetValue(name);
     }
 
     static SetVariableExpression Expr(string variable, string expression)
@@ -59,8 +59,8 @@ public class StoryTests : SceneTest
         Set(dragList, "targetDraggable2D", new[] { draggable });
         Set(dragList, "activeState", new BooleanData { Value = false });
 
-        BaseManager<VariablesManager>.Instance.SetValue("score", 3);
-        BaseManager<VariablesManager>.Instance.SetValue("bonus", 2);
+        VariablesManager.Instance.SetValue("score", 3);
+        VariablesManager.Instance.SetValue("bonus", 2);
         var sender = new GameObject("Sender").AddComponent<CallbackSender>();
         var handler = On<CallbackReceived>(Expr("score", "score * 2 + (bonus > 1)"), clickList, dragList,
             new GameObject("Exit").AddComponent<ShowConfirmExit>(), Expr("after", "1"));

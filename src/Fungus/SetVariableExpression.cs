@@ -56,8 +56,8 @@ namespace Fungus
 			var expr = GalveLia.Play.VariableCondition.Parse(expression);
 			// The expression is evaluated against the same manager it is written into, so it can
 			// read the variable being set.
-			var val = expr.Calculate(BaseManager<GalveLia.VariablesManager>.Instance);
-			BaseManager<GalveLia.VariablesManager>.Instance.SetValue(variable, val);
+			var val = expr.Calculate(GalveLia.VariablesManager.Instance);
+			GalveLia.VariablesManager.Instance.SetValue(variable, val);
         }
     }
 }
