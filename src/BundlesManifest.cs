@@ -74,27 +74,23 @@ public class BundlesManifest
 
         public PNetJson.JSONValue ToJson()
         {
-            var res = new PNetJson.JSONObject(
+            return new PNetJson.JSONObject(
                 new PNetJson.JOPair("name", Name),
                 new PNetJson.JOPair("dependencies", new PNetJson.JSONArray(Dependencies.Select(d => new PNetJson.JSONValue(d)))),
                 new PNetJson.JOPair("hash", Hash),
                 new PNetJson.JOPair("size", Size.ToString()),
                 new PNetJson.JOPair("ep", Episode)
             );
-
-            return res;
         }
 
         public static BundleData Create(string asset, AssetBundleManifest manifest)
         {
-            var res = new BundleData(asset)
+            return new BundleData(asset)
             {
                 _dependencies = new List<string>(manifest.GetAllDependencies(asset)),
                 Hash = AssetBundleManager.MD5HashByAsset(asset),
                 Size = new FileInfo(Path.Combine(AssetBundleManager.BuldPath, asset)).Length
             };
-
-            return res;
         }
 
         /// <summary>
@@ -105,28 +101,24 @@ public class BundlesManifest
         {
             var path = Path.Combine("movies", Path.Combine("android", fileName)) + ".mp4";
 
-            var res = new BundleData(asset)
+            return new BundleData(asset)
             {
                 _dependencies = new List<string>(manifest.GetAllDependencies(asset)),
                 Hash = AssetBundleManager.MD5HashByPath(path),
                 Size = new FileInfo(Path.Combine(Application.dataPath, path)).Length
             };
-
-            return res;
         }
 
         public static BundleData CreateIos(string asset, string fileName, AssetBundleManifest manifest)
         {
             var path = Path.Combine("movies", Path.Combine("ios", fileName)) + ".mp4";
 
-            var res = new BundleData(asset)
+            return new BundleData(asset)
             {
                 _dependencies = new List<string>(manifest.GetAllDependencies(asset)),
                 Hash = AssetBundleManager.MD5HashByPath(path),
                 Size = new FileInfo(Path.Combine(Application.dataPath, path)).Length
             };
-
-            return res;
         }
     }
 
@@ -305,11 +297,10 @@ public class BundlesManifest
 
     public JSONValue ToJson()
     {
-        var res = new JSONObject(
+        return new JSONObject(
             new JOPair("bundles", new JSONArray(_bundles.Values.Select(b => b.ToJson()))),
             new JOPair("scenes", new JSONObject(_scenes.Select(s => new JOPair(s.Key, s.Value))))
         );
-        return res;
     }
 
     /// <summary>

@@ -25,8 +25,7 @@ public class ImplicitSettings : ScriptableObject
             // logs the error again.
             if (_instance == null)
             {
-                string settingsName = "implicit";
-                _instance = Resources.Load<ImplicitSettings>("Settings/" + settingsName);
+                _instance = Resources.Load<ImplicitSettings>("Settings/implicit");
                 if (_instance == null)
                 {
                     Debug.LogError("graphics.asset with settings isn't finded!");

@@ -30,7 +30,6 @@ public class InventorySlot : MonoBehaviour
     /// </summary>
     public void OnClick()
     {
-        var rbLayer = LayersManager.GetLayer<ReadBookLayer>();
         LayersManager.Push<ReadBookLayer>().ShowBook(ItemModel.ID);
     }
 }

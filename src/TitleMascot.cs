@@ -137,7 +137,6 @@ public class TitleMascot : MonoBehaviour
     /// </summary>
     public static GameObject LoadObjectFromResourcePathOrAssetBundleCurrent(string path, string object_name)
     {
-        var got = Resources.Load(path + object_name) as GameObject;
-        return got;
+        return Resources.Load(path + object_name) as GameObject;
     }
 }

@@ -15,7 +15,7 @@ public class TransformSaveableState : MonoBehaviour, IHasState
     public virtual JSONValue GetState ()
     {
         Transform trans = GetComponent<Transform> ();
-        JSONObject result = new JSONObject (new JOPair [] {
+        return new JSONObject (new JOPair [] {
             new JOPair ("active", gameObject.activeSelf),
             new JOPair ("position", new JSONObject (new JOPair[] {
                 new JOPair ("x", trans.localPosition.x),
@@ -34,7 +34,6 @@ public class TransformSaveableState : MonoBehaviour, IHasState
                 new JOPair ("z", trans.localScale.z)
             }))
         });
-        return result;
     }
 
     public virtual void SetState (JSONValue state)

@@ -21,10 +21,9 @@ namespace Fungus
         {
             // Every MiniGameComplete handler in the scene gets the call and decides for itself
             // whether this minigame is the one it watches.
-            MiniGameComplete[] c = FindObjectsOfType<MiniGameComplete>();
-            foreach (var completed in c)
+            foreach (var handler in FindObjectsOfType<MiniGameComplete>())
             {
-                completed.OnMinigamePlayed(this);
+                handler.OnMinigamePlayed(this);
             }
         }
 
@@ -34,10 +33,9 @@ namespace Fungus
         public virtual void OnMistake()
         {
             // Same broadcast as OnComplete, sent to the mistake handlers.
-            MiniGameMistake[] c = FindObjectsOfType<MiniGameMistake>();
-            foreach (var completed in c)
+            foreach (var handler in FindObjectsOfType<MiniGameMistake>())
             {
-                completed.OnMinigamePlayed(this);
+                handler.OnMinigamePlayed(this);
             }
         }
         /// <summary>
@@ -46,10 +44,9 @@ namespace Fungus
         public virtual void OnFailed()
         {
             // Same broadcast, sent to the failure handlers.
-            MiniGameFail[] c = FindObjectsOfType<MiniGameFail>();
-            foreach (var completed in c)
+            foreach (var handler in FindObjectsOfType<MiniGameFail>())
             {
-                completed.OnMinigamePlayed(this);
+                handler.OnMinigamePlayed(this);
             }
         }
 

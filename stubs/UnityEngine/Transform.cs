@@ -129,12 +129,12 @@ namespace UnityEngine
         public Vector2 offsetMin
         {
             get { return anchoredPosition - Vector2.Scale(sizeDelta, pivot); }
-            set { var max = offsetMax; SetOffsets(value, max); }
+            set { SetOffsets(value, offsetMax); }
         }
         public Vector2 offsetMax
         {
             get { return anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot); }
-            set { var min = offsetMin; SetOffsets(min, value); }
+            set { SetOffsets(offsetMin, value); }
         }
         void SetOffsets(Vector2 min, Vector2 max)
         {
