@@ -210,7 +210,7 @@ public static class OwlTextTools {
 
             // Moves words while the second line is short and the first has more than twice its
             // letter count.
-            while (wordsInLastSentence.Count > 0 && (secondLine.Words.Count < _wordsInLastLine && ((float)firstLine.Length / (float)secondLine.Length) > 2.0f))
+            while (wordsInLastSentence.Count > 0 && (secondLine.Words.Count < _wordsInLastLine && ((float)firstLine.Length / secondLine.Length) > 2.0f))
             {
 
                 wi = wordsInLastSentence.Last();

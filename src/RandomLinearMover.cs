@@ -60,7 +60,7 @@ public class RandomLinearMover : MonoBehaviour {
         // OneDirection it runs 0 to Length and then jumps back.
         float sin = 0;
         if (!OneDirection)
-            sin = (float)Mathf.Sin(p * 2 * Mathf.PI);
+            sin = Mathf.Sin(p * 2 * Mathf.PI);
 
         else
             sin = p;

@@ -160,7 +160,7 @@ namespace PNetJson
 
         public IEnumerator<JSONValue> GetEnumerator()
         {
-            return ((IEnumerable<JSONValue>)Array).GetEnumerator();
+            return Array.GetEnumerator();
         }
 
         IEnumerator IEnumerable.GetEnumerator()
