@@ -102,41 +102,41 @@ namespace Fungus
 
             ShowAct act = ShowAct.None;
 
-            MascotLocation Target2 = options.Mascot.CurrentLocation;
-            MascotPose Model1 = options.Mascot.CurrentPose;
+            MascotLocation previousLocation = options.Mascot.CurrentLocation;
+            MascotPose previousPose = options.Mascot.CurrentPose;
 
             var move = options.Move;
             // A move needs a different previous location; otherwise the mascot is teleported.
-            if (Target2 == null || Target2 == this) move = false;
+            if (previousLocation == null || previousLocation == this) move = false;
 
             if (CurrentMascot != null && CurrentMascot != options.Mascot)
                 act |= ShowAct.FadeOutM2;
-            if (Model1 != null)
+            if (previousPose != null)
             {
-                if (Model1 != options.Pose ||
+                if (previousPose != options.Pose ||
                     !move)
                     act |= ShowAct.FadeOutM1;
             }
 
-            if (Target2 != null && Target2 != this && move)
+            if (previousLocation != null && previousLocation != this && move)
                 act |= ShowAct.MoveToT2;
             // A teleport after a visible hide waits for the fade-out; in that case each fade takes
             // half the duration, so 1 s becomes 0.5 s out and 0.5 s in.
-            if (!move && Target2 != this)
+            if (!move && previousLocation != this)
             {
-                if (Model1 != null || CurrentMascot != null)
+                if (previousPose != null || CurrentMascot != null)
                     act |= ShowAct.Wait;
                
             }
-            if (!move && Target2 != this)
+            if (!move && previousLocation != this)
                 act |= ShowAct.PortToT2;
-            if (!move || Model1 != options.Pose)
+            if (!move || previousPose != options.Pose)
                 act |= ShowAct.FadeInM2;
 
             float fade = HaveFlag(act, ShowAct.Wait) ? options.FadeDuration/2 : options.FadeDuration;
 
             // The old location gives up the mascot and hides its children before reparenting.
-            if (Target2 != null && Target2 != this)
+            if (previousLocation != null && previousLocation != this)
             {
                 options.Mascot.CurrentLocation.CurrentMascot = null;
                 options.Mascot.CurrentLocation.EnableChildren(false);

@@ -9,7 +9,7 @@ namespace Fungus
         /// Last value applied; Alpha is pushed again only when the field changes, such as from an
         /// animation or the inspector.
         /// </summary>
-        private float _previewAlphaProperty;
+        private float _previousAlphaProperty;
 
         [Range(0f, 1f)]
         public float AlphaProperty;
@@ -17,16 +17,16 @@ namespace Fungus
         protected override void Awake()
         {
             base.Awake();
-            _previewAlphaProperty = AlphaProperty;
+            _previousAlphaProperty = AlphaProperty;
             Alpha = AlphaProperty;
         }
 
         private void Update()
         {
-            if (AlphaProperty != _previewAlphaProperty)
+            if (AlphaProperty != _previousAlphaProperty)
             {
                 Alpha = AlphaProperty;
-                _previewAlphaProperty = AlphaProperty;
+                _previousAlphaProperty = AlphaProperty;
             }
         }
 
