@@ -21,14 +21,14 @@ public class AnimatorSaveableState : MonoBehaviour, IHasState
         // stored.
         JSONObject animValues = new JSONObject (anim.parameters.Select (v =>
         {
-            JOPair OP = new JOPair (v.name, new JSONObject ());
-            OP.Value.Obj.Add ("type", v.type.ToString ());
+            JOPair pair = new JOPair (v.name, new JSONObject ());
+            pair.Value.Obj.Add ("type", v.type.ToString ());
             switch (v.type) {
-            case AnimatorControllerParameterType.Bool: OP.Value.Obj.Add ("value", anim.GetBool (v.name)); break;
-            case AnimatorControllerParameterType.Float: OP.Value.Obj.Add ("value", anim.GetFloat (v.name)); break;
-            case AnimatorControllerParameterType.Int: OP.Value.Obj.Add ("value", anim.GetInteger (v.name)); break;
+            case AnimatorControllerParameterType.Bool: pair.Value.Obj.Add ("value", anim.GetBool (v.name)); break;
+            case AnimatorControllerParameterType.Float: pair.Value.Obj.Add ("value", anim.GetFloat (v.name)); break;
+            case AnimatorControllerParameterType.Int: pair.Value.Obj.Add ("value", anim.GetInteger (v.name)); break;
             }
-            return OP;
+            return pair;
         }));
         JSONObject result = new JSONObject (new JOPair [] {
             new JOPair ("active", gameObject.activeSelf),

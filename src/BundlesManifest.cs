@@ -365,21 +365,21 @@ public class BundlesManifest
         }
 
         // patch bundles' episodes
-        var sss = new List<string>[] { new List<string>(), new List<string>(), new List<string>(), new List<string>(), new List<string>() };
-        // Scene bundles always match a pattern, so ep is 1..5 and indexes sss directly; a scene
-        // bundle outside the patterns would give index -1 and throw.
+        var episodeSceneBundles = new List<string>[] { new List<string>(), new List<string>(), new List<string>(), new List<string>(), new List<string>() };
+        // Scene bundles always match a pattern, so ep is 1..5 and indexes episodeSceneBundles
+        // directly; a scene bundle outside the patterns would give index -1 and throw.
         foreach (var bundle in res._scenes.Values)
         {
             var ep = MatchEpisode(bundle);
-            sss[ep - 1].Add(bundle);
+            episodeSceneBundles[ep - 1].Add(bundle);
             res._bundles[bundle].SetEpisode(ep);
         }
 
         // Episodes are processed in order 1 to 5 and only untagged bundles are set, so a bundle
         // shared by ep1 and ep3 is assigned episode 1.
-        for (int i = 0; i < sss.Length; ++i)
+        for (int i = 0; i < episodeSceneBundles.Length; ++i)
         {
-            foreach (var b in res.GetBundleDependencies(sss[i].ToArray()).Distinct())
+            foreach (var b in res.GetBundleDependencies(episodeSceneBundles[i].ToArray()).Distinct())
             {
                 var bdata = res._bundles[b];
                 if (bdata.Episode == 0)

@@ -29,9 +29,9 @@ public class CameraSaveableState : TransformSaveableState
         c.orthographicSize = state ["camera_size"];
         // A saved id that matches no object leaves the current view unchanged. A fade time of 0
         // jumps straight to the view.
-        SaveableObject avt = SaveLoadManager.GetObjectById (state ["view"]);
-        if (avt != null) {
-            FungusManager.Instance.CameraManager.FadeToView (c, avt.GetComponent<View> (), 0.0f);
+        SaveableObject viewObject = SaveLoadManager.GetObjectById (state ["view"]);
+        if (viewObject != null) {
+            FungusManager.Instance.CameraManager.FadeToView (c, viewObject.GetComponent<View> (), 0.0f);
         }
     }
 }

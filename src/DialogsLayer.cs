@@ -87,10 +87,10 @@ public class DialogsLayer : LayerBase
 
     _logText = data;
 
-    var temp = _lastLogMember.GetComponent<Transform>();
-    temp.SetParent(DialogLogRoot);
-    temp.localScale = Vector3.one;
-    temp.gameObject.SetActive(false);
+    var memberTransform = _lastLogMember.GetComponent<Transform>();
+    memberTransform.SetParent(DialogLogRoot);
+    memberTransform.localScale = Vector3.one;
+    memberTransform.gameObject.SetActive(false);
   }
 
   /// <summary>

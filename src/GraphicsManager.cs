@@ -37,10 +37,10 @@ public class GraphicsManager : BaseManager<GraphicsManager>
 	{
 		ImplicitSettings settings = ImplicitSettings.Instance;
 		
-		float _unitsInPixel = settings.PixelsPerUnit;
+		float _pixelsPerUnit = settings.PixelsPerUnit;
 		Vector2 _configSizeInPixels = settings.BaseScreenSize;
 		float _aspect = 1f * Screen.width / Screen.height;
-		float _ortho = (_aspect > settings.BaseScreenSize.x / settings.BaseScreenSize.y ? _configSizeInPixels.y / _unitsInPixel / 2f : _configSizeInPixels.x / _unitsInPixel / 2f / _aspect);
+		float _ortho = (_aspect > settings.BaseScreenSize.x / settings.BaseScreenSize.y ? _configSizeInPixels.y / _pixelsPerUnit / 2f : _configSizeInPixels.x / _pixelsPerUnit / 2f / _aspect);
 		return (parallax) ? _ortho * ParallaxScale : _ortho;
 	}
 

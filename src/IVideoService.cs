@@ -7,7 +7,7 @@ public interface IVideoService
 {
     void Initialize();
 
-    void PlayVideo(string realName, bool allowSkip, params Action[] onComplete);
+    void PlayVideo(string name, bool allowSkip, params Action[] onComplete);
 
     void Stop(bool force = true);
 }

@@ -55,8 +55,8 @@ public class LoadingLayer : LayerBase
         cameraController.Fade(1f, FadeTime, () =>
         {
             var dialogs = LayersManager.GetLayer<DialogsLayer>();
-            foreach (var tmp in dialogs.SayDialogs.GetAllChildObjectsOfType<SayDialog>())
-                tmp.Clear();
+            foreach (var sayDialog in dialogs.SayDialogs.GetAllChildObjectsOfType<SayDialog>())
+                sayDialog.Clear();
             LayersManager.Pop<MainMenuLayer>();
             LayersManager.Push<LoadingLayer>();
             Alpha.alpha = 1f;

@@ -22,12 +22,12 @@ public static class LocalizationExtensions {
     }
     
     // Column 0 holds the key and column 2 the text; a row with fewer than three cells throws.
-    var keyColumnIdx = 2;
+    var textColumnIdx = 2;
 
     var sb = new StringBuilder();
     for (var rowNum = 1; rowNum < data.Length; rowNum++) // skip header
     {
-      sb.AppendFormat("#{0}\n{1}\n\n", data[rowNum][0], data[rowNum][keyColumnIdx]);
+      sb.AppendFormat("#{0}\n{1}\n\n", data[rowNum][0], data[rowNum][textColumnIdx]);
     }
 
     loc.SetStandardText(sb.ToString());

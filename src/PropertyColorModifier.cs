@@ -6,23 +6,23 @@ public class PropertyColorModifier : ColorModifier
     /// <summary>
     /// Like the alpha version, but it runs in edit mode so inspector edits show at once.
     /// </summary>
-    private Color _previewColorProperty;
+    private Color _previousColorProperty;
 
     public Color ColorProperty = Color.white;
 
     protected override void Awake()
     {
         base.Awake();
-        _previewColorProperty = ColorProperty;
+        _previousColorProperty = ColorProperty;
         Color = ColorProperty;
     }
 
     private void Update()
     {
-        if (ColorProperty != _previewColorProperty)
+        if (ColorProperty != _previousColorProperty)
         {
             Color = ColorProperty;
-            _previewColorProperty = ColorProperty;
+            _previousColorProperty = ColorProperty;
         }
     }
 }

@@ -248,12 +248,12 @@ public class TitlesLayer : LayerBase
         // ArgumentException.
         Models = modelsJson
             .Select(
-                tobjs => new TitleModel()
+                modelJson => new TitleModel()
                 {
-                    Type = (TitleType)Enum.Parse(typeof(TitleType), ((string)tobjs["type"]), true),
-                    MascotName = (tobjs.Obj.ContainsKey("mascot")) ? tobjs["mascot"].Str : string.Empty,
-                    Text = tobjs["text"][lang].Array.Select(t => t.Str).ToArray(),
-                    Delay = (float)tobjs["delay"],
+                    Type = (TitleType)Enum.Parse(typeof(TitleType), ((string)modelJson["type"]), true),
+                    MascotName = (modelJson.Obj.ContainsKey("mascot")) ? modelJson["mascot"].Str : string.Empty,
+                    Text = modelJson["text"][lang].Array.Select(t => t.Str).ToArray(),
+                    Delay = (float)modelJson["delay"],
                 }).ToList();
     }
 }

@@ -148,9 +148,9 @@ public class TutorialOverlay : MonoBehaviour, IPointerClickHandler {
         }
     }
 
-    System.Collections.IEnumerator WaitForMenuClosing(System.Action _continueAction) {
+    System.Collections.IEnumerator WaitForMenuClosing(System.Action continueAction) {
         yield return new WaitWhile(() => _iml.State != IngameMenuLayer.IMLState.Closed);
-        _continueAction();
+        continueAction();
         Destroy(gameObject);
     }
 

@@ -48,11 +48,11 @@ public static class UnityExtensions
     {
         // Descendants only; the component's own GameObject is not included. Child A and all its
         // descendants come before child B.
-        var roots = component.transform;
+        var parent = component.transform;
         {
-            for (int i = 0; i < roots.childCount; i++)
+            for (int i = 0; i < parent.childCount; i++)
             {
-                var child = roots.GetChild(i);
+                var child = parent.GetChild(i);
                 foreach (var comp in child.GetComponents<T>())
                 {
                     yield return comp;
